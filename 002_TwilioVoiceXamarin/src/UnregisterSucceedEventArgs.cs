@@ -1,0 +1,18 @@
+#pragma warning disable CA1416
+#nullable enable
+
+namespace Twilio.Voice.Xamarin
+{
+    /// <summary>
+    /// Both tokens are copied from the native unregistration callback.
+    /// </summary>
+    public class UnregisterSucceedEventArgs
+    {
+        public string AccessToken { get; set; } = null!;
+        public string PushToken { get; set; } = null!;
+
+        public UnregisterSucceedEventArgs()
+        {
+        }
+    }
+}

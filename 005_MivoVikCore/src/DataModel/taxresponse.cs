@@ -1,0 +1,7 @@
+namespace MivoVik.Core.DataModel
+{
+	public class TaxResponse
+	{
+		public decimal Tax { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace MivoVik.Core.DataModel
+{
+	public class TransportationDataResponse
+	{
+		public List<TransportationData> TransportationDatas { get; set; }
+	}
+}

@@ -1,0 +1,286 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using NLog;
+using SQLite;
+using MivoVik.Core.DataModel;
+using MivoVik.Core.Extensions;
+
+namespace MivoVik.Core.Services
+{
+    public class LocalDataService : ILocalDataService
+    {
+        private IAppPreferenceService AppPreference { get;  set; }
+
+        SQLiteAsyncConnection compressorDataDb;
+        string currentLogFilePath;
+        /// <summary>
+        /// The path is fixed the first time it is read, so one session writes to a single file
+        /// named after that moment, e.g. "2024-03-05_14.02.09.log".
+        /// </summary>
+        public string CurrentLogFilePath
+        {
+            get
+            {
+                if(string.IsNullOrEmpty(currentLogFilePath))
+                {
+                    currentLogFilePath = System.IO.Path.Combine(AppPreference.LogFolderPath, string.Format("{0:yyyy-MM-dd_HH.mm.ss}.log", DateTime.Now));
+                }
+                return currentLogFilePath;
+            }
+        }
+
+        public LocalDataService(IAppPreferenceService preferenceService)
+        {
+            this.AppPreference = preferenceService;
+            var localDbPath = AppPreference.GetLocalDatabasePath("CompressorData.db");
+            compressorDataDb = new SQLiteAsyncConnection(localDbPath);
+            // Tables are created synchronously so that none of the methods below can run before
+            // they exist.
+            compressorDataDb.CreateTableAsync<CompressorInfo>().Wait();
+            compressorDataDb.CreateTableAsync<CompressorRuntimeData>().Wait();
+            compressorDataDb.CreateTableAsync<CompressorMilestoneData>().Wait();
+            compressorDataDb.CreateTableAsync<ContactInfo>().Wait();
+
+            // Started without being awaited; it can still be running when the first queries come
+            // in, and its errors are not seen by the caller.
+            UpgradeCompressorInfoForIntroducingModelField();
+        }
+        private async void UpgradeCompressorInfoForIntroducingModelField()
+        {
+            var infoesWithoutModelField = await compressorDataDb.Table<CompressorInfo>().Where(info => info.Model == null || info.Model=="").ToArrayAsync();
+            foreach(var info in infoesWithoutModelField)
+            {
+                // Records saved before the model field existed are given model "D".
+                info.Model = "D";
+            }
+            await compressorDataDb.UpdateAllAsync(infoesWithoutModelField, true);
+        }
+
+        public async Task<List<int>> GetAllSerialNumbers()
+        {
+            // Model "I" compressors are excluded, and serial numbers of zero or less are dropped.
+            var results = await compressorDataDb.Table<CompressorInfo>().Where(ci => ci.Model != "I").ToListAsync();
+            return results.Select(ci => ci.SerialNumber).Where(sn => sn > 0).ToList(); 
+        }
+
+        public async Task<List<int>> GetSerialNumbersByModel(string compressorModel)
+        {
+            var results = await compressorDataDb.Table<CompressorInfo>().Where(ci => ci.Model == compressorModel).ToListAsync();
+            return results.Select(ci => ci.SerialNumber).Where(sn => sn > 0).ToList();
+        }
+
+        public async Task<string> GetSerialIdBySerialNumber(int serialNumber)
+        {
+            var compressorInfos = await compressorDataDb.Table<CompressorInfo>().Where(ci => ci.SerialNumber == serialNumber).FirstOrDefaultAsync();
+            // Throws when no record has this serial number, because the FirstOrDefault result is
+            // used without a null check.
+            return compressorInfos.SerialId; 
+        }
+
+        public async Task PutSerialId(int serialNumber, string serialId)
+        {
+            // Zero serial numbers and empty ids are ignored; a serial with no stored record throws
+            // below.
+            if (serialNumber == 0 || string.IsNullOrEmpty(serialId))
+            {
+                return;
+            }
+            var ci = await GetCompressorInfo(serialNumber);
+            ci.SerialId = serialId;
+            await compressorDataDb.UpdateAsync(ci);
+            // The id is copied onto every runtime record of this serial so each stays in step with
+            // its compressor record.
+            var records = await compressorDataDb.Table<CompressorRuntimeData>().Where(crd => crd.SerialNumber == serialNumber).ToListAsync();
+            foreach(var record in records)
+            {
+                record.SerialID = serialId;
+                await compressorDataDb.UpdateAsync(record);
+            }        
+        }
+
+        public async Task PutSerialIds(Dictionary<int, string> serialDictionary)
+        {
+
+            foreach (var serialNo in serialDictionary)
+            {
+                await PutSerialId(serialNo.Key, serialNo.Value);
+            }
+        }
+        public async Task PutSerialNumber(int serialNumber, string compressorModel)
+        {
+            if(serialNumber <= 0)
+            {
+                return;
+            }
+            // Insert-or-replace means any serial id or inverter id already stored for this serial
+            // is lost.
+            var ci = new CompressorInfo {Model = compressorModel, SerialNumber = serialNumber };
+            await compressorDataDb.InsertOrReplaceAsync(ci);
+            
+        }
+        public async Task<CompressorInfo> GetCompressorInfo(int serialNumber)
+        {
+            return await compressorDataDb.Table<CompressorInfo>().Where(info => info.SerialNumber == serialNumber).FirstOrDefaultAsync();
+        }
+
+        public async Task PutCompressorInfo(CompressorInfo compressorInfo)
+        {
+            await compressorDataDb.InsertOrReplaceAsync(compressorInfo);
+        }
+
+        public async Task<int> GetInverterIdBySerialNumber(int serialNumber)
+        {
+            var ci = await compressorDataDb.Table<CompressorInfo>().Where(info => info.SerialNumber == serialNumber).FirstOrDefaultAsync();
+            if (ci != null)
+            {
+                return ci.InverterId; 
+            }
+            return 0;
+        }
+
+        public async Task PutInverterId(int serialNumber, int inverterId)
+        {
+            // A nonzero serial with no stored record throws when the null record is used.
+            if (serialNumber == 0)
+            {
+                return;
+            }
+            var compInfo = await GetCompressorInfo(serialNumber);
+            compInfo.InverterId = inverterId;
+            await compressorDataDb.UpdateAsync(compInfo);
+        }
+        public async Task<string> GetCompressorModel(int serialNumber)
+        {
+            var compInfo = await GetCompressorInfo(serialNumber);
+            return compInfo != null ? compInfo.Model : string.Empty;
+        }
+        public async Task AddRuntimeData(CompressorRuntimeData runtimeData) 
+        {
+            await compressorDataDb.InsertAsync(runtimeData);
+        }
+        public async Task UpdateRuntimeData(CompressorRuntimeData runtimeData)
+        {
+            await compressorDataDb.UpdateAsync(runtimeData);
+        }
+        public async Task<IEnumerable<CompressorRuntimeData>> GetAllNonSyncedRuntimeData()
+        {
+            // Throws if any record has a null Synced value, because it is cast straight to bool.
+            return await compressorDataDb.Table<CompressorRuntimeData>().Where(crd => !((bool)crd.Synced)).ToListAsync();
+        }
+        public async Task<CompressorRuntimeData> GetLatestRuntimeData(int serialNumber)
+        {
+            return await compressorDataDb.Table<CompressorRuntimeData>().Where(crd => crd.SerialNumber == serialNumber)
+                .OrderByDescending(crd => crd.RecordTime)
+                .FirstOrDefaultAsync();
+        }
+
+        /// <summary>
+        /// Appends to the session file when it exists, otherwise creates it; if opening fails no
+        /// listener is added and tracing stays off.
+        /// </summary>
+        public void StartLog()
+        {
+            var logFilePath = CurrentLogFilePath;
+            var folderOfLogFile = System.IO.Path.GetDirectoryName(logFilePath);
+            if(!System.IO.Directory.Exists(folderOfLogFile))
+            {
+                System.IO.Directory.CreateDirectory(folderOfLogFile);
+            }
+            var stream = default(System.IO.StreamWriter);
+            if (!System.IO.File.Exists(logFilePath))
+            {
+                try { stream = System.IO.File.CreateText(CurrentLogFilePath); }
+                catch(Exception ex)
+                {
+                    LogManager.GetCurrentClassLogger().Error(ex);
+                }
+            }
+            else
+            {
+                try {
+                    stream = System.IO.File.AppendText(logFilePath);
+                }
+                catch(Exception ex)
+                {
+                    LogManager.GetCurrentClassLogger().Debug(ex);
+                }
+            }
+            if (stream != null)
+            {
+                var listener = new ScomTextWriterTraceListener(stream);
+                // AutoFlush makes each trace line reach the file at once.
+                Trace.AutoFlush = true;
+                Trace.Listeners.Add(listener);
+            }
+            
+        }
+
+        public void StopLog()
+        {
+            // Only the first such listener is removed, so calling StartLog twice leaves one still
+            // attached.
+            var listener = Trace.Listeners.Cast<TraceListener>().FirstOrDefault(tl => tl is ScomTextWriterTraceListener);
+            if(listener != null)
+            {
+                var streamWriter = (listener as ScomTextWriterTraceListener).Writer;
+                Trace.Listeners.Remove(listener);
+                streamWriter.Close();
+            }
+        }
+
+        public async Task PutCompressorMileStone(CompressorMilestoneData maxHourAllowedData)
+        {
+            await compressorDataDb.InsertOrReplaceAsync(maxHourAllowedData);
+        }
+
+        public async Task<CompressorMilestoneData> GetCompressorMilestone(int serialNumber)
+        {
+            return await compressorDataDb.Table<CompressorMilestoneData>().Where(data => data.SerialNumber == serialNumber).FirstOrDefaultAsync();
+        }
+
+        public async Task<int> GetLatestCompressorHours(int serialNumber)
+        {
+            // Sorted in memory by parsing RecordTime, which throws if any record is not in
+            // "yyyy-MM-dd HH:mm:ss" form.
+            var result = (await compressorDataDb.Table<CompressorRuntimeData>().Where(crd => crd.SerialNumber == serialNumber && crd.CompressorHour >= 0).ToListAsync()).OrderByDescending(crd => DateTime.ParseExact(crd.RecordTime, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)).FirstOrDefault();
+            return result == null ? 0 : result.CompressorHour;
+        }
+
+        
+        
+        public async Task<ContactInfo> PutPhoneNumber(string phoneNumber)
+        {
+            // Throws if any listed serial number has no record, since GetSerialIdBySerialNumber
+            // does not handle a missing one.
+            var serialIds = await Task.WhenAll((await GetAllSerialNumbers()).Select(async s => await GetSerialIdBySerialNumber(s)));
+
+            var contactInfo = new ContactInfo {SerialIds = string.Join(",", serialIds), PhoneNumber = phoneNumber };
+            
+
+            await compressorDataDb.InsertOrReplaceAsync(contactInfo);
+
+            //if there are more than 3 stored phone numbers, delete the earliest one
+            var allPPNs = await compressorDataDb.Table<ContactInfo>().ToListAsync();
+            // At most one row is removed per call, and "first" is just the order the table returns
+            // rows in.
+            if (allPPNs.Count > 3)
+            {
+                var oldestPPN = allPPNs.First();
+                await compressorDataDb.DeleteAsync(oldestPPN);
+            }
+            return contactInfo;
+        }
+
+        public async Task<List<string>> GetStoredPhoneNumbers()
+        {
+            var tbPhoneNumbers = (await compressorDataDb.Table<ContactInfo>().ToArrayAsync()).Select(ci => ci.PhoneNumber);
+            // Reversed so the most recently stored numbers come first, assuming the table returns
+            // rows in insertion order.
+            return tbPhoneNumbers.Reverse().ToList();
+        }
+    }
+}
