@@ -65,7 +65,7 @@ namespace MivoVik.Core.Data
             // checks that a drive is answering. A mismatched echo fails at once, but a missing or
             // short reply falls through to the model check.
             var response = await WriteRegisterAsync(0x1B00, 0x08BB);
-            if (response != null && response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response != null && response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 if (response.Data?.Length >= 6)
                 {
@@ -78,7 +78,7 @@ namespace MivoVik.Core.Data
                 }
             }
             var versionResponse = await ReadHoldingRegistersAsync(0x1B02, 0x02);
-            if (versionResponse.Error == ModbusResponse.ErrorCode.Nil)
+            if (versionResponse.Error == ModbusResponse.ErrorCode.NoError)
             {
                 productModel = versionResponse.ValueAt<int>(0);
                 productModelSub = versionResponse.ValueAt<int>(1);
@@ -89,7 +89,7 @@ namespace MivoVik.Core.Data
             // and the sub register with "002" or "004", or the model starts with "655" and the sub
             // with "004". Example: 65204 gives "652". A failed version read leaves both at 0, so
             // "000" never matches.
-            if (response.Error == ModbusResponse.ErrorCode.Nil &&
+            if (response.Error == ModbusResponse.ErrorCode.NoError &&
                 (productModel.ToString("D5").Substring(0, 3).Equals("652")
                  && productModelSub.ToString("D5").Substring(0, 3).Equals("002"))
                     || (productModel.ToString("D5").Substring(0, 3).Equals("652")
@@ -118,7 +118,7 @@ namespace MivoVik.Core.Data
             // runs.
             ratedVoltage = await ReadRatedVoltage();
             var response = await ReadHoldingRegistersAsync(0x41A, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 pressureGageRange = response.ValueAt<int>(0);
                 // The divisor depends on the gauge range: below 700 it is 10, otherwise 100. Until
@@ -137,7 +137,7 @@ namespace MivoVik.Core.Data
         {
             float frequency = 0.0f;
             var response = await ReadHoldingRegistersAsync(0xC08, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 frequency = response.ValueAt<float>(0);
                 // Raw units are hundredths of a hertz. Example: 5000 gives 50.00.
@@ -150,7 +150,7 @@ namespace MivoVik.Core.Data
         {
             int checkPoint = 0;
             var response = await ReadHoldingRegistersAsync(0x420, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 checkPoint = response.ValueAt<int>(0);
             }
@@ -163,7 +163,7 @@ namespace MivoVik.Core.Data
             // Writes 0 before the read, so the value returned is the register after that write.
             await WriteRegisterAsync(0x10F, 0);
             var response = await ReadHoldingRegistersAsync(0x10F, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 initState = response.ValueAt<int>(0);
             }
@@ -174,7 +174,7 @@ namespace MivoVik.Core.Data
         {
             bool result = false;
             var response = await ReadHoldingRegistersAsync(0x3000, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 // Running is bit 0x08 of byte 4, which is the high byte of the first register in
                 // the reply layout used by Setup.
@@ -187,7 +187,7 @@ namespace MivoVik.Core.Data
         {
             float load = 0.0f;
             var response = await ReadHoldingRegistersAsync(0x7004, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 load = response.ValueAt<float>(0);
                 // Raw units are thousandths. Example: 750 gives 0.75.
@@ -200,7 +200,7 @@ namespace MivoVik.Core.Data
         {
             float outPower = 0.0f;
             var response = await ReadHoldingRegistersAsync(0xC0A, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 outPower = response.ValueAt<float>(0);
                 // Raw units are tenths. Example: 75 gives 7.5.
@@ -213,7 +213,7 @@ namespace MivoVik.Core.Data
         {
             float dcVol = 0.0f;
             var response = await ReadHoldingRegistersAsync(0x7002, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 // Raw units are tenths of a volt. Example: 5400 gives 540.0.
                 dcVol = response.ValueAt<float>(0) / 10.0f;
@@ -225,7 +225,7 @@ namespace MivoVik.Core.Data
         {
             int errorCode = 0;
             var response = await ReadHoldingRegistersAsync(0x8000, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 // A failed read returns 0, the same value as "no error".
                 errorCode = response.ValueAt<int>(0);
@@ -237,7 +237,7 @@ namespace MivoVik.Core.Data
         {
             int lastError = 0;
             var response = await ReadHoldingRegistersAsync(0x429, 1);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 lastError = response.ValueAt<int>(0);
             }
@@ -248,7 +248,7 @@ namespace MivoVik.Core.Data
         {
             float frequency = 0.0f;
             var response = await ReadHoldingRegistersAsync(0xC08, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 frequency = response.ValueAt<float>(0);
                 frequency /= 100.0f;
@@ -260,7 +260,7 @@ namespace MivoVik.Core.Data
         {
             float pressure = 0.0f;
             var response = await ReadHoldingRegistersAsync(0x702E, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 // Scaled by the divisor that InitialseMonitor sets.
                 pressure = response.ValueAt<float>(0) / pressureDevident;
@@ -272,7 +272,7 @@ namespace MivoVik.Core.Data
         {
             float pset = 0.0f;
             var response = await ReadHoldingRegistersAsync(0x41D, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 pset = response.ValueAt<float>(0);
                 pset /= pressureDevident;
@@ -284,7 +284,7 @@ namespace MivoVik.Core.Data
         {
             float ratedPower = 0.0f;
             var response = await ReadHoldingRegistersAsync(0xF01, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 ratedPower = response.ValueAt<float>(0);
                 // Raw units are tenths. Example: 220 gives 22.0.
@@ -298,7 +298,7 @@ namespace MivoVik.Core.Data
         {
             int ratedVoltage = 0;
             var response = await ReadHoldingRegistersAsync(0xF02, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 ratedVoltage = response.ValueAt<int>(0);
                 LogManager.GetCurrentClassLogger().Debug($"RatedVoltage: {ratedVoltage}");
@@ -310,7 +310,7 @@ namespace MivoVik.Core.Data
         {
             int serialNumber = -1;
             var response = await ReadHoldingRegistersAsync(0x426, 0x03);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 // Joins two registers as first * 1000 + second. Example: 12 and 345 give 12345. It
                 // returns -1 when the read fails, so callers can tell that apart from a real
@@ -324,7 +324,7 @@ namespace MivoVik.Core.Data
         {
             int temp = 0;
             var response = await ReadHoldingRegistersAsync(0x702F, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 temp = response.ValueAt<int>(0);
             }
@@ -335,7 +335,7 @@ namespace MivoVik.Core.Data
         {
             int hours = 0;
             var response = await ReadHoldingRegistersAsync(0x7030, 0x01);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 hours = response.ValueAt<int>(0);
             }
@@ -359,6 +359,7 @@ namespace MivoVik.Core.Data
                     else
                     {
                         responseTimeoutOnReadHoursCount = 0;
+                        lastResponseTimeoutOnReadHours = DateTime.Now;
                     }
                 }
             }
@@ -382,9 +383,10 @@ namespace MivoVik.Core.Data
 
         public override async Task WritePressureSet(float pset)
         {
-            // Convert.ToUInt16 rounds to the nearest integer, with halves going to even. It throws
-            // OverflowException for values below 0 or above 65535.
-            await WriteRegisterAsync(0x41D, System.Convert.ToUInt16(pset));
+            // Scaled by the same divisor as ReadPressureSet. Convert.ToUInt16 rounds to the nearest
+            // integer, with halves going to even. It throws OverflowException for values below 0 or
+            // above 65535 after scaling.
+            await WriteRegisterAsync(0x41D, System.Convert.ToUInt16(pset * pressureDevident));
         }
 
         private async Task StopCompressorImpl()
@@ -398,29 +400,40 @@ namespace MivoVik.Core.Data
             {
                 await WriteRegisterAsync(0x10F, 2);
                 var response = await ReadHoldingRegistersAsync(0x10F, 0x01);
-                if (response.Error == ModbusResponse.ErrorCode.Nil)
+                if (response.Error == ModbusResponse.ErrorCode.NoError)
                 {
                     result = response.ValueAt<short>(0);
                 }
             }
-            if (result != 0 && timeout == 0) { return; }
+            if (result != 0 && timeout < 0) { return; }
             // Runs only after the first loop has seen 0. Any error on this write returns early and
             // leaves StopTriggered set.
             var response2 = await WriteRegisterAsync(0x1E00, 0x06);
-            if (response2.Error != ModbusResponse.ErrorCode.Nil) { return; }
+            if (response2.Error != ModbusResponse.ErrorCode.NoError) { return; }
             result = -1;
             timeout = 20;
-            // Repeats writing 0 to 0x10F, up to 20 times, until the echoed value is 0.
+            // Repeats writing 0 to 0x10F, up to 20 times, until the echoed value (bytes 4 and 5 of
+            // the echo, as in Setup) is 0.
             while (result != 0 && timeout-- > 0)
             {
                 var response = await WriteRegisterAsync(0x10F, 0);
-                if (response.Error == ModbusResponse.ErrorCode.Nil)
+                if (response.Error == ModbusResponse.ErrorCode.NoError)
                 {
-                    result = response.ValueAt<short>(0);
+                    result = (short)(response.Data[4] << 8 | response.Data[5]);
                 }
             }
             // Cleared even if the second loop ran out of attempts.
             StopTriggered = false;
+        }
+    }
+
+    /// <summary>
+    /// The ENC drive as the Sync and Async variants build on it.
+    /// </summary>
+    public class EncInverter : Enc608Inverter
+    {
+        public EncInverter(IModbusIoDevice iODevice) : base(iODevice)
+        {
         }
     }
 
@@ -439,7 +452,7 @@ namespace MivoVik.Core.Data
         public override async Task<bool> Setup()
         {
             var response = await WriteRegisterAsync(0x1B00, 0x0D12);
-            if (response != null && response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response != null && response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 if (response.Data?.Length >= 6)
                 {
@@ -455,7 +468,7 @@ namespace MivoVik.Core.Data
         {
             int serialNumber = -1;
             var response = await ReadHoldingRegistersAsync(0x1211, 0x02);
-            if (response.Error == ModbusResponse.ErrorCode.Nil)
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 // Same join as the base class, but read from 0x1211 with two registers.
                 serialNumber = response.ValueAt<int>(0) * 1000 + response.ValueAt<int>(1);

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using MivoVik.Core.Hal.Modbus;
 using NLog;
-using MivoVik.Core.Models;
 
 namespace MivoVik.Core.Data
 {
@@ -179,7 +178,7 @@ namespace MivoVik.Core.Data
 
         public virtual async Task<ModbusResponse> ReadFanHoldingRegistersAsync(ushort address, ushort count)
         {
-            return await ModbusSlave.SendFixedSizeCommandAsync(ModbusFunctionCode.ReadHoldingRegisters, address, count, isFan: true);
+            return await ModbusSlave.SendFixedSizeCommandAsync(ModbusFunctionCode.ReadHoldingRegisters, address, count, isFanInverter: true);
         }
 
         public async Task<ModbusResponse> ReadHoldingRegistersAsync(ushort address, ushort count)
@@ -233,7 +232,7 @@ namespace MivoVik.Core.Data
 
         public virtual async Task<ModbusResponse> WriteFanRegisterAsync(ushort address, ushort value)
         {
-            return await ModbusSlave.SendFixedSizeCommandAsync(ModbusFunctionCode.WriteSingleRegister, address, value, isFan: true);
+            return await ModbusSlave.SendFixedSizeCommandAsync(ModbusFunctionCode.WriteSingleRegister, address, value, isFanInverter: true);
         }
 
         public async Task<ModbusResponse> WriteRegisterAsync(ushort address, ushort value)
@@ -260,7 +259,14 @@ namespace MivoVik.Core.Data
 
         public abstract Task<int> ReadErrorCode();
 
-        public abstract Task<List<int>> ReadErrorCodes();
+        /// <summary>
+        /// The drive's current error as a list, empty when it reports none.
+        /// </summary>
+        public virtual async Task<List<int>> ReadErrorCodes()
+        {
+            var errorCode = await ReadErrorCode();
+            return errorCode == 0 ? new List<int>() : new List<int> { errorCode };
+        }
 
         public abstract Task<int> ReadLastErrorHappenedHours();
 
@@ -342,7 +348,7 @@ namespace MivoVik.Core.Data
         protected ModbusResponse ReadHoldingRegisters(ushort address, ushort count)
         {
             ModbusResponse response = ModbusSlave.SendFixedSizeCommand(ModbusFunctionCode.ReadHoldingRegisters, address, count);
-            if (response.Error != ModbusResponse.ErrorCode.ErrNone)
+            if (response.Error != ModbusResponse.ErrorCode.NoError)
             {
                 LastErrorCode = response.Error;
             }
@@ -353,7 +359,7 @@ namespace MivoVik.Core.Data
         protected ModbusResponse WriteRegister(ushort address, ushort value)
         {
             ModbusResponse response = ModbusSlave.SendFixedSizeCommand(ModbusFunctionCode.WriteSingleRegister, address, value);
-            if (response.Error != ModbusResponse.ErrorCode.ErrNone)
+            if (response.Error != ModbusResponse.ErrorCode.NoError)
             {
                 LastErrorCode = response.Error;
             }

@@ -346,11 +346,11 @@ namespace MivoVik.Core.Data
             while (result != 0 && timeout-- > 0)
             {
                 var resp = await WriteRegisterAsync(0xF00B, 4);
-                result = (resp.Error == ModbusResponse.ErrorCode.NoError) ? resp.ValueAt<short>(0) : result;
+                result = (resp.Error == ModbusResponse.ErrorCode.NoError) ? (short)(resp.Data[4] << 8 | resp.Data[5]) : result;
             }
 
             // Stops here without issuing the stop command, and StopTriggered stays unchanged.
-            if (result != 0 && timeout == 0)
+            if (result != 0 && timeout < 0)
             {
                 return;
             }
@@ -364,7 +364,7 @@ namespace MivoVik.Core.Data
             while (result != 0 && timeout-- > 0)
             {
                 var resp = await WriteRegisterAsync(0xF00B, 0);
-                result = (resp.Error == ModbusResponse.ErrorCode.NoError) ? resp.ValueAt<short>(0) : result;
+                result = (resp.Error == ModbusResponse.ErrorCode.NoError) ? (short)(resp.Data[4] << 8 | resp.Data[5]) : result;
             }
 
             // Reached even if the final loop ran out of attempts.

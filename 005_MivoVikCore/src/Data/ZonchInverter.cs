@@ -72,7 +72,7 @@ namespace MivoVik.Core.Data
 
         public override async Task<float> ReadAverageFrequency()
         {
-            return await GetValue(KeyAverageFrequency, s => Convert.ToSingle(s));
+            return await GetValue(KeyAverageFrequency, value => Convert.ToSingle(value) / 100);
         }
 
         public override async Task<float> ReadCurrentLoad()
@@ -109,8 +109,8 @@ namespace MivoVik.Core.Data
 
         public override async Task<float> ReadMomentaryFrequency()
         {
-            // Reads the same buffered register as ReadAverageFrequency but divides by 100. Because
-            // each read clears the entry, calling both triggers a second refresh.
+            // Reads the same buffered register as ReadAverageFrequency. Because each read clears
+            // the entry, calling both triggers a second refresh.
             return await GetValue(KeyAverageFrequency, value => Convert.ToSingle(value) / 100);
         }
 
@@ -199,6 +199,26 @@ namespace MivoVik.Core.Data
         {
             return await GetValue(KeyCurrentLoad, value => Convert.ToSingle(value));
         }
+
+        public override Dictionary<string, ushort> AddressMap => new Dictionary<string, ushort>();
+
+        public override async Task<float> ReadRatedPower()
+        {
+            return RatedPower;
+        }
+
+        public override async Task<int> ReadRatedVoltage()
+        {
+            return RatedVoltage;
+        }
+
+        /// <summary>
+        /// This brand has no init state register.
+        /// </summary>
+        public override async Task<int> ReadCompressorInitState()
+        {
+            return 0;
+        }
         #endregion
         #endregion
 
@@ -245,13 +265,12 @@ namespace MivoVik.Core.Data
                 registerBuffer[KeyTemperature] = response.ValueAt<ushort>(13);
             }
 
-            response = await ReadHoldingRegistersAsync(0x0014, 8);
+            response = await ReadHoldingRegistersAsync(0x0014, 9);
             if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 registerBuffer[KeyCurrentPowerConsumption] = response.ValueAt<ushort>(0);
                 registerBuffer[KeyUpTime] = response.ValueAt<ushort>(2);
                 registerBuffer[KeyLastErrorHappened] = response.ValueAt<ushort>(4);
-                // Index 8 lies beyond the 8 registers requested, which are numbered 0 to 7.
                 registerBuffer[KeyCompressorStatus] = response.ValueAt<ushort>(8);
                 var additionalStatus = response.ValueAt<ushort>(7);
 

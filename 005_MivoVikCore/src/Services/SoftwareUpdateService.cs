@@ -11,13 +11,6 @@ using Xamarin.Essentials;
 
 namespace MivoVik.Core.Services
 {
-    public class UpdateInfo
-    {
-        public string updateDownloadUrl { get; set; }
-        public string desc { get; set; }
-        public string size { get; set; }
-        public string isVitalUpdate { get; set; }
-    }
     public abstract class SoftwareUpdateService : ISoftwareUpdateService
     {
         public SoftwareUpdateService(IProxyService proxyService, ILocalDataService localDataService)

@@ -6,7 +6,6 @@ using MvvmCross;
 using NLog;
 using RestSharp;
 using MivoVik.Core.DataModel;
-using MivoVik.Core.Services.Http;
 
 namespace MivoVik.Core.Services
 {

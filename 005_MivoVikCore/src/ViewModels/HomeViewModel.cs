@@ -15,7 +15,7 @@ using MivoVik.Core.Services;
 using MivoVik.Core.Hal.Modbus;
 using MivoVik.Core.Exceptions;
 using System.Collections.ObjectModel;
-using MivoVik.Core.Localization;
+using MivoVik.Core.Localizations;
 
 namespace MivoVik.Core.ViewModels
 {
@@ -837,7 +837,7 @@ namespace MivoVik.Core.ViewModels
                     command.ModbusSlaveAddress = isFanInverter ? (inverter.ModbusSlaveAddress + 1).ToString() : inverter.ModbusSlaveAddress.ToString();
                     command.ReceivedDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
-                    if (response != null && response.Error == ModbusResponse.ErrorCode.Success)
+                    if (response != null && response.Error == ModbusResponse.ErrorCode.NoError)
                     {
                         // An 8 byte reply takes the value from bytes 4 and 5 (big-endian); e.g.
                         // bytes 0x01, 0x2C give 300.
@@ -1104,7 +1104,7 @@ namespace MivoVik.Core.ViewModels
                     };
                     var response = await Inverter.WriteRegisterAsync(command.Address, command.Value);
 
-                    if (response.Error == ModbusResponse.ErrorCode.Success)
+                    if (response.Error == ModbusResponse.ErrorCode.NoError)
                     {
                         initData.Values.Remove(factory);
                         executed++;

@@ -245,12 +245,12 @@ namespace MivoVik.Core.ViewModels
                     byte[] compTestAddrs = { 1, 30 };
                     foreach (byte testAddr in compTestAddrs)
                     {
-                        ModbusSlave slave = new(connector, testAddr);
+                        ModbusSlave slave = new(connector, testAddr, 1000);
 
                         var authResp = await slave.SendFixedSizeCommandAsync(ModbusFunctionCode.WriteSingleRegister, 0x1B00, 0x08BB);
 
                         if (authResp != null
-                            && authResp.Error == ModbusError.Success
+                            && authResp.Error == ModbusResponse.ErrorCode.NoError
                             )
                         {
                             var data = authResp.Data;
@@ -259,7 +259,7 @@ namespace MivoVik.Core.ViewModels
                             if (data?.Length >= 6 && ((data[4] & 0xff) << 8 | data[5] & 0xff) == 0x08BB)
                             {
                                 var str07Resp = await slave.SendFixedSizeCommandAsync(ModbusFunctionCode.ReadHoldingRegisters, 0x1211, 3);
-                                if (str07Resp.Error == ModbusError.Success)
+                                if (str07Resp.Error == ModbusResponse.ErrorCode.NoError)
                                 {
                                     var val = str07Resp.ValueAt<ushort>(0);
                                     var val2 = str07Resp.ValueAt<ushort>(1);

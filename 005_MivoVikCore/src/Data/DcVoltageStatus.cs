@@ -1,0 +1,9 @@
+namespace MivoVik.Core.Data
+{
+    public enum DcVoltageStatus
+    {
+        Normal,
+        Low,
+        High
+    }
+}
