@@ -23,6 +23,7 @@ using MivoVik.Core.Services;
 using MivoVik.Core.ViewModels;
 
 using Xamarin.Essentials;
+using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
 namespace MivoVik.Core
 {
@@ -130,6 +131,7 @@ namespace MivoVik.Core
                 // The registration identity is the Base64 of the UTF-8 bytes of a fixed string.
                 var sip = Convert.ToBase64String(Encoding.UTF8.GetBytes("dalriria"));
 
+                Twilio.Voice.Xamarin.Voice.RegistrationChannel = Twilio.Voice.Xamarin.RegistrationChannel.Fcm;
                 Twilio.Voice.Xamarin.Voice.Register(twilioToken, sip);
             }
             catch (Exception ex)

@@ -11,7 +11,7 @@ namespace MivoVik.Tests
     /// Test-side transport with Modbus RTU slaves behind it: answers FC3 and FC6 from register
     /// tables, an exception 2 for an unknown register, and nothing for an unknown slave.
     /// </summary>
-    public class TestDrive : ModbusIODevice
+    public class TestDrive : ModbusSerialPortDevice
     {
         readonly Queue<byte> received = new Queue<byte>();
         public Dictionary<byte, Dictionary<ushort, ushort>> Slaves { get; } = new Dictionary<byte, Dictionary<ushort, ushort>>();

@@ -63,7 +63,7 @@ namespace MivoVik.Core.ViewModels
         /// <summary>
         /// A new command object is created on every read.
         /// </summary>
-        public ICommand CloseCommand => new MvxCommand(() =>
+        public IMvxCommand CloseCommand => new MvxCommand(() =>
         {
             NavigationService.Close(this);
         });
@@ -96,7 +96,7 @@ namespace MivoVik.Core.ViewModels
         {
             // On UWP the type-scoped key becomes "TypeName/Key" in the global resources, for
             // example "HomeViewModel/StrPageTitle".
-            if (DeviceInfo.Platform == DevicePlatform.UWP)
+            if (Xamarin.Essentials.DeviceInfo.Platform == DevicePlatform.UWP)
             {
                 name = String.Join("/", new string[] { this.GetType().Name, name });
                 return GetGlobalUiText(name);
@@ -106,7 +106,7 @@ namespace MivoVik.Core.ViewModels
 
         protected string GetGlobalUiText([CallerMemberName] string name = "")
         {
-            if (DeviceInfo.Platform == DevicePlatform.UWP)
+            if (Xamarin.Essentials.DeviceInfo.Platform == DevicePlatform.UWP)
             {
                 // UWP keys separate their parts with "/", so "A.B" becomes "A/B".
                 name = name.Replace(".", "/");

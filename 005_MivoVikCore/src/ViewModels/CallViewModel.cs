@@ -81,7 +81,7 @@ namespace MivoVik.Core.ViewModels
             }
             else
             {
-                StartDialDalriRia();
+                StartDialDalriRia(App.TwilioAccessToken);
             }
 
             await base.Initialize();
@@ -91,7 +91,7 @@ namespace MivoVik.Core.ViewModels
         /// The ringing loop plays until Connected stops it or Terminate replaces it with the end
         /// tone.
         /// </summary>
-        private void StartDialDalriRia()
+        private void StartDialDalriRia(string accessToken)
         {
             StatusText = "Calling...";
             // Loop plays the ringing sound repeatedly until Connected or Terminate stops it.
@@ -110,7 +110,7 @@ namespace MivoVik.Core.ViewModels
                     { "callerID", voiceCallParameters.CallerPhoneNumber },
                     { "callReason", voiceCallParameters.CallReason }
                 },
-                AccessToken = App.TwilioAccessToken
+                AccessToken = accessToken
             };
             Logger.Info($"Calling DalriRia with options: {connectOptions.ToReadableString()}");
 
@@ -236,7 +236,7 @@ namespace MivoVik.Core.ViewModels
         private void Voice_RegisterSucceeded(object sender, RegisterSucceedEventArgs e)
         {
             Voice.RegisterSucceeded -= Voice_RegisterSucceeded;
-            StartDialDalriRia();
+            StartDialDalriRia(e.AccessToken);
         }
 
         private void CancelCall()

@@ -780,7 +780,10 @@ namespace MivoVik.Core.ViewModels
         private async Task EditPset()
         {
             var result = await UserDialogs.PromptAsync(StrPleaseInputPset, null, StrOk, StrCancel, (ushort)DevicePressureUnit == 0 ? StrPsetRangBar : StrPsetRangPsi, InputType.DecimalNumber);
-            UpdatePresureSet(result.Text);
+            if (result.Ok)
+            {
+                UpdatePresureSet(result.Text);
+            }
         }
 
         /// <summary>

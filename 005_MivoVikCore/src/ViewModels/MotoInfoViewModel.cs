@@ -60,7 +60,7 @@ namespace MivoVik.Core.ViewModels
         {
             var mediaService = Mvx.IoCProvider.Resolve<IMediaService>();
             FileResult result = null;
-            if (DeviceInfo.Platform == DevicePlatform.Unknown)
+            if (Xamarin.Essentials.DeviceInfo.Platform == DevicePlatform.Unknown)
             {
                 result = await mediaService.PickFileAsync(new PickOptions() 
                 {

@@ -113,6 +113,15 @@ namespace MivoVik.Core.ViewModels
             // parameter.Data is copied into a new collection, so later changes to the list passed
             // in do not show here.
             ServiceParts = new ObservableCollection<ServicePart>(parameter.Data);
+            foreach (var part in ServiceParts)
+            {
+                part.PriceChanged += (sender, e) =>
+                {
+                    RaisePropertyChanged(nameof(SubTotal));
+                    RaisePropertyChanged(nameof(Shipping));
+                    RaisePropertyChanged(nameof(Total));
+                };
+            }
 
             SerialNumber = parameter.SerialNumber;
         }

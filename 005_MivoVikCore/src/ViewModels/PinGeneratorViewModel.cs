@@ -18,7 +18,7 @@ namespace MivoVik.Core.ViewModels
     {
         public PinGeneratorViewModel(IMvxNavigationService navigationService) : base(navigationService)
         {
-            ExtraButtons.Add(new ButtonModel(label: "Contact us", command: new MvxAsyncCommand(async () => await InitiateCall())));
+            ExtraButtons.Add(new ButtonModel(text: "Contact us", command: new MvxAsyncCommand(async () => await InitiateCall())));
         }
 
         public override void Prepare(string parameter)

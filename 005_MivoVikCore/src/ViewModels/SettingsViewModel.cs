@@ -36,7 +36,7 @@ namespace MivoVik.Core.ViewModels
                 // BLE devices are matched by identifier and others by name, because only BLE
                 // entries are matched through a unique address here.
                 SelectedDevice = DeviceInfos.FirstOrDefault(di =>
-                    di.DeviceType == DeviceType.Ble ? di.Identifier == current.Identifier : di.Name == current.Name);
+                    di.DeviceType == DeviceType.BluetoothLE ? di.Identifier == current.Identifier : di.Name == current.Name);
             }
             
             UserDialogs.HideLoading();
@@ -47,8 +47,8 @@ namespace MivoVik.Core.ViewModels
             var devices = await HardwareService.GetAvaliableDevicesAsync();
             var selcted = await UserDialogs.ActionSheetAsync(StrPleaseSelectDevice,StrCancel, null, null,
                 devices.Select(d => d.Name).ToArray());
-            // An empty result or the localized Cancel label means nothing was chosen.
-            if (!string.IsNullOrEmpty(selcted) && GlobalTextManager.GetText("Cancel") != selcted)
+            // An empty result or the sheet's Cancel label means nothing was chosen.
+            if (!string.IsNullOrEmpty(selcted) && StrCancel != selcted)
             {
                 // First throws if no device has that name; the names offered come from the same
                 // list, so a match is expected.
