@@ -97,7 +97,7 @@ namespace MivoVik.Core
 
             // Returns before setting the in-progress flag, so a later call can retry once the host
             // is reachable.
-            if (!Mvx.IoCProvider.Resolve<IMvxReachability>().IsHostReachable(@"voice-host.example"))
+            if (!Mvx.IoCProvider.Resolve<IMvxReachability>().IsHostReachable(new Uri(AppConstants.ServicePaths.VoiceHost).Host))
             {
                 return;
             }

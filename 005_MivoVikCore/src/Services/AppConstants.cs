@@ -14,10 +14,18 @@ namespace MivoVik.Core.Services
         {
             public const string Host = "service-host.example";
             /// <summary>
+            /// Where the service, web, voice and status hosts are reached; a run can point them at
+            /// another server.
+            /// </summary>
+            public static string ServiceHost { get; set; } = "https://" + Host;
+            public static string WebHost { get; set; } = "https://service.example";
+            public static string VoiceHost { get; set; } = "https://voice-host.example";
+            public static string StatusHost { get; set; } = "status.example";
+            /// <summary>
             /// Every endpoint appends to this root, which already ends in "mod=", so a module name
             /// must come next.
             /// </summary>
-            public const string ServiceRoot = "https://service-host.example/api/v1/RestController.php?k=YOUR_API_KEY&mod=";
+            public static string ServiceRoot => ServiceHost + "/api/v1/RestController.php?k=YOUR_API_KEY&mod=";
             /// <summary>
             /// Adds the module name and "&amp;op=", so each operation name appended after it
             /// completes the query.
@@ -49,11 +57,11 @@ namespace MivoVik.Core.Services
             /// <summary>
             /// These two URLs are absolute and do not go through ServiceRoot.
             /// </summary>
-            public static string GetTwilioVoiceToken => @"https://voice-host.example/twilio/sdk/_accessToken.php";
+            public static string GetTwilioVoiceToken => VoiceHost + "/twilio/sdk/_accessToken.php";
             public static string GetOrAssignSerial => ModCustomAction + "getOrAssignSerial";
             public static string Inverterized => ModCustomAction + "inverterized";
             public static string HookIncomingPushy =>
-                "https://service-host.example/_hook_incoming_pushy.php";
+                ServiceHost + "/_hook_incoming_pushy.php";
         }
 
         /// <summary>

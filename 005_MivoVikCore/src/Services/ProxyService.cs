@@ -20,7 +20,7 @@ namespace MivoVik.Core.Services
                 // Up to ten pings; the first success ends the loop, and ten failures return false.
                 for (int i = 0; i < 10; i++)
                 {
-                    var reply = await pingSender.SendPingAsync("status.example");
+                    var reply = await pingSender.SendPingAsync(AppConstants.ServicePaths.StatusHost);
                     if (reply.Status == IPStatus.Success)
                     {
                         return true;

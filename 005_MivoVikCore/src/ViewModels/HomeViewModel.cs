@@ -471,7 +471,7 @@ namespace MivoVik.Core.ViewModels
                 try
                 {
                     var reachability = Mvx.IoCProvider.Resolve<MvvmCross.Plugin.Network.Reachability.IMvxReachability>();
-                    if (!reachability.IsHostReachable("service.example"))
+                    if (!reachability.IsHostReachable(new Uri(AppConstants.ServicePaths.WebHost).Host))
                         ShowAlert("E1000: Service Unreachable", "Failed to communicate with SmartCom server. Please check your Internet connection and try again later.");
                     else
                         HideAlert();
@@ -962,7 +962,7 @@ namespace MivoVik.Core.ViewModels
             var paramString = "{\"id\":\"" + serialId + "\",\"sender\":\"SMARTCOM\"}";
             paramString = System.Web.HttpUtility.UrlEncode(paramString);
 
-            var url = "https://service.example/io/modules/?route=product&action=service-parts&params=" + paramString;
+            var url = AppConstants.ServicePaths.WebHost + "/io/modules/?route=product&action=service-parts&params=" + paramString;
 
             await NavigationService.Navigate<WebBrowserViewModel, string>(url);
         }
