@@ -6,6 +6,8 @@ using MivoVik.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
+
 namespace MivoVik.Forms.UI
 {
     public partial class FormsApp: Application

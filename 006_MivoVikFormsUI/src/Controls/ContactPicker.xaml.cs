@@ -1,4 +1,4 @@
-using MivoVik.Core.DataModel.GetOrAssignSerialResponse;
+using static MivoVik.Core.DataModel.GetOrAssignSerialResponse;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -96,10 +96,12 @@ namespace MivoVik.Forms.UI.Controls
         {
             // Logic for final call after the user has accepted the parameters
             var serialId = await localDataService.GetSerialIdBySerialNumber(SelectedSerialNumber);
+            if (!string.IsNullOrWhiteSpace(phoneNumberBox.Text))
+                await localDataService.PutPhoneNumber(phoneNumberBox.Text);
 
             Dismiss(new VoiceCallParameters
             {
-                CallerPhoneNumber = (string)phoneNumberBox.SelectedItem,
+                CallerPhoneNumber = phoneNumberBox.Text,
                 SerialId = serialId,
                 CallReason = SelectedCallReason
             });

@@ -39,7 +39,7 @@ namespace MivoVik.Forms.UI.Views
                 Size = new Size(300, 500)
             };
             // Shows the 300×500 chatbot popup over this page.
-            this.ShowPopup(popup);
+            Navigation.ShowPopup(popup);
         }
     }
 }

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace MivoVik.Forms.UI.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InverterizingView : BaseContentPage<InverterizingViewModel>
     {
         /// <summary>

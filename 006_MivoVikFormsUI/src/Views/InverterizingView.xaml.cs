@@ -16,6 +16,8 @@ namespace MivoVik.Forms.UI.Views
             // Loads the XAML layout, compiled ahead of time because of the XamlCompilation
             // attribute.
             InitializeComponent();
+            contactsList.ItemTemplate = CreateContactTemplate();
+            serialsList.ItemTemplate = CreateEquipmentTemplate();
         }
     }
 }

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace MivoVik.Forms.UI.Views
 {
-    [XamlFilePath("Views\\TroubleShootingView.xaml")]
     public partial class TroubleShootingView : BaseContentPage<TroubleShootingViewModel>
     {
         public TroubleShootingView()

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace MivoVik.Forms.UI.Views
 {
-    [XamlFilePath("Views\\TutorialView.xaml")]
     public partial class TutorialView : BaseContentPage<TutorialViewModel>
     {
         public TutorialView()
