@@ -47,7 +47,7 @@ namespace MivoVik.Core
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ModbusBleDevice, ModbusBleDevice>();
 
             // app start view-model
-            RegisterAppStart<HomeViewModel>();
+            RegisterAppStart<IntroViewModel>();
 
             // localization
             Mvx.IoCProvider.RegisterSingleton<IMvxTextProvider>(

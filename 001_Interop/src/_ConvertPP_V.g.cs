@@ -1,0 +1,4 @@
+using System;
+using Android.Runtime;
+
+internal delegate void _JniMarshal_PP_V(IntPtr jnienv, IntPtr klass);

@@ -1,0 +1,315 @@
+// Stands in for the Android system that runs the app: creates the launcher activity and calls OnCreate, shows the screen as text, and takes the user's taps, typing and answers as lines.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using Android.App;
+using Dorvifen.Board;
+using InverterSimulator;
+using Java.Interop;
+using MvvmCross;
+using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
+using Newtonsoft.Json;
+using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Application = Xamarin.Forms.Application;
+using static System.StringComparison;
+
+namespace AndroidHost
+{
+    public static class Program
+    {
+        static readonly Queue<(string Text, TaskCompletionSource<string> Answer)> questions = new();
+        static readonly List<ProgressDialog> progress = new();
+        static string printed = "";
+        static volatile bool idle = true;
+
+        // The simulator's "serial:" buses on the board's lines; then the launcher activity.
+        public static void Main()
+        {
+            var board = new CyviRixJava();
+            foreach (var bus in Simulation.Load().Values.Where(b => b.Name.StartsWith("serial:")))
+                board.Attach(bus.Name.Substring("serial:".Length), new InverterLine(bus));
+            JniType.Register("com/dorvifen/sdk/CyviRix", () => board);
+            UserDialogs.Host = new ConsoleDialogs();
+            FilePicker.Host = async what => await Ask(what + ": a path (empty to cancel)") is { Length: > 0 } path ? path : null;
+
+            var launcher = Assembly.Load("MivoVik.Forms.Droid").GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            new Instrumentation().CallActivityOnCreate((Activity)Activator.CreateInstance(launcher), null);
+            SpinWait.SpinUntil(() => Screen.Top() != null, 30000);
+            Thread.Sleep(500);
+            Print(true);
+            new Thread(Watch) { IsBackground = true }.Start();
+
+            for (string line; (line = Console.ReadLine()) != null; idle = true)
+            {
+                idle = false;
+                try
+                {
+                    (string, TaskCompletionSource<string> Answer) question;
+                    lock (questions)
+                        questions.TryDequeue(out question);
+                    if (question.Answer != null)
+                        question.Answer.SetResult(line.Trim());
+                    else
+                        Run(line.Trim().Split(' ', 2));
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("! " + (e.InnerException ?? e).Message);
+                }
+                Thread.Sleep(500);
+                Print(true);
+            }
+            Environment.Exit(0);
+        }
+
+        static void Run(string[] words)
+        {
+            var rest = words.Length > 1 ? words[1].Trim() : "";
+            var screen = new Screen();
+            var field = screen.Fields.Keys.Where(k => (rest + " ").StartsWith(k + " ", OrdinalIgnoreCase)).MaxBy(k => k.Length);
+            if (words[0] == "tap" && screen.Taps.TryGetValue(rest, out var tap))
+                tap();
+            else if (words[0] == "type" && field != null)
+                screen.Fields[field](rest.Substring(field.Length).Trim());
+            else if (words[0] == "back")
+                Back();
+            else if (words[0] == "go")
+                Go(rest.Split(' ', 2));
+            else if (words[0] == "quit")
+                Environment.Exit(0);
+            else
+                Console.WriteLine("! tap <text>, type <field> <text>, back, go <ViewModel> [parameter], quit");
+        }
+
+        // Android's back key: closes the top popup, else the top screen; on the first screen it leaves the app.
+        static void Back()
+        {
+            var navigation = (Application.Current?.MainPage as NavigationPage)?.Navigation;
+            if (PopupHost.Shown.LastOrDefault() is BasePopup popup)
+                popup.LightDismiss();
+            else if (navigation != null && navigation.ModalStack.Count + navigation.NavigationStack.Count > 1)
+                Mvx.IoCProvider.Resolve<IMvxNavigationService>().Close((IMvxViewModel)Screen.Top().BindingContext);
+            else
+                Environment.Exit(0);
+        }
+
+        // Opens the screen of the core's view model of that name; a parameter is text for a string, else JSON.
+        static void Go(string[] words)
+        {
+            var type = typeof(MivoVik.Core.App).Assembly.GetType("MivoVik.Core.ViewModels." + words[0], true, true);
+            var parameter = type.GetInterface("IMvxViewModel`1").GetGenericArguments()[0];
+            var text = words.Length > 1 ? words[1] : parameter.IsValueType ? "0" : "{}";
+            var types = parameter == typeof(object) ? new[] { type } : new[] { type, parameter };
+            var args = types.Skip(1).Select(p => p == typeof(string) ? text : JsonConvert.DeserializeObject(text, p)).ToArray();
+            typeof(IMvxNavigationService).GetMethods().Single(m => m.Name == "Navigate" && m.GetGenericArguments().Length == types.Length)
+                .MakeGenericMethod(types).Invoke(Mvx.IoCProvider.Resolve<IMvxNavigationService>(), args);
+        }
+
+        static Task<string> Ask(string text)
+        {
+            var answer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            lock (questions)
+                questions.Enqueue((text, answer));
+            return answer.Task;
+        }
+
+        // Between inputs, prints the settled screen after a change other than in numbers (live readings).
+        static void Watch()
+        {
+            for (; ; Thread.Sleep(200))
+            {
+                try
+                {
+                    if (idle && Regex.Replace(new Screen().ToString(), @"\d", "") != Regex.Replace(printed, @"\d", ""))
+                    {
+                        Thread.Sleep(300);
+                        Print(false);
+                    }
+                }
+                catch (Exception)
+                {
+                    // changed while read: read again
+                }
+            }
+        }
+
+        static void Print(bool always)
+        {
+            lock (progress)
+            {
+                var text = new Screen().ToString();
+                if (always || text != printed)
+                    Console.Write(text);
+                printed = text;
+            }
+        }
+
+        // The screen as text, and what tapping or typing into each thing on it does.
+        class Screen
+        {
+            readonly StringBuilder text = new();
+            public readonly Dictionary<string, Action> Taps = new(StringComparer.OrdinalIgnoreCase);
+            public readonly Dictionary<string, Action<string>> Fields = new(StringComparer.OrdinalIgnoreCase);
+            string label = "";
+            int labelAt, labelEnd = -1;
+
+            public Screen()
+            {
+                if (Top() is Page page)
+                {
+                    text.AppendLine($"== {(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ==");
+                    foreach (var item in page.ToolbarItems)
+                        Button("", item.Text, item.IsEnabled, ((IMenuItemController)item).Activate);
+                    Walk(page, "", false);
+                }
+                foreach (var popup in PopupHost.Shown)
+                {
+                    text.AppendLine("-- popup --");
+                    Walk(popup.Content, "", false);
+                }
+                lock (progress)
+                    foreach (var dialog in progress)
+                        text.AppendLine($"... {dialog.Title}" + (dialog.IsDeterministic ? $" {dialog.PercentComplete}%" : ""));
+                lock (questions)
+                    if (questions.TryPeek(out var question))
+                        text.AppendLine("? " + question.Text);
+            }
+
+            public static Page Top() =>
+                Application.Current?.MainPage is NavigationPage navigationPage
+                    ? navigationPage.Navigation.ModalStack.LastOrDefault() ?? navigationPage.CurrentPage
+                    : Application.Current?.MainPage;
+
+            public override string ToString() => text.ToString();
+
+            void Button(string indent, string name, bool enabled, Action tap)
+            {
+                text.AppendLine($"{indent}[ {name} ]" + (enabled ? "" : " (disabled)"));
+                Taps.TryAdd(name ?? "", enabled ? tap : () => { });
+            }
+
+            // Without a name of its own, a field or switch takes the label before it (printed with it only).
+            void Field(string indent, string name, string value, Action<string> type, Action tap = null)
+            {
+                if (string.IsNullOrEmpty(name) && text.Length == labelEnd)
+                    text.Length = labelAt;
+                name = string.IsNullOrEmpty(name) ? label : name;
+                text.AppendLine($"{indent}{name}: {value}");
+                if (type != null)
+                    Fields.TryAdd(name, type);
+                if (tap != null)
+                    Taps.TryAdd(name, tap);
+            }
+
+            void Walk(Element element, string indent, bool inItem)
+            {
+                if (Hidden(element))
+                    return;
+                switch (element)
+                {
+                    case Label l:
+                        label = Text(l) ?? "";
+                        var tap = l.GestureRecognizers.Concat(l.FormattedText?.Spans.SelectMany(s => s.GestureRecognizers) ?? new IGestureRecognizer[0])
+                            .OfType<TapGestureRecognizer>().FirstOrDefault();
+                        labelAt = text.Length;
+                        if (!inItem && !string.IsNullOrEmpty(label))
+                            text.AppendLine(indent + label + (tap == null ? "" : " (tap)"));
+                        labelEnd = text.Length;
+                        if (tap != null)
+                            Taps.TryAdd(label ?? "", () => tap.SendTapped(l));
+                        return;
+                    case Xamarin.Forms.Button b:
+                        Button(indent, b.Text, b.IsEnabled, ((IButtonController)b).SendClicked);
+                        return;
+                    case ImageButton b:
+                        Button(indent, b.CommandParameter?.ToString() ?? label, b.IsEnabled, ((IButtonController)b).SendClicked);
+                        return;
+                    case InputView input:
+                        Field(indent, input.Placeholder, $"[{input.Text}]", value => input.Text = value);
+                        return;
+                    case Switch s:
+                        Field(indent, null, s.IsToggled ? "(on)" : "(off)", null, () => s.IsToggled = !s.IsToggled);
+                        return;
+                    case Picker p:
+                        Field(indent, p.Title, $"[{(p.SelectedIndex < 0 ? "" : p.Items[p.SelectedIndex])}] of {string.Join(" | ", p.Items)}",
+                            value => p.SelectedIndex = p.Items.IndexOf(p.Items.FirstOrDefault(i => i.Equals(value, OrdinalIgnoreCase))));
+                        return;
+                    case WebView web:
+                        text.AppendLine($"{indent}<web page {(web.Source as UrlWebViewSource)?.Url}>");
+                        return;
+                    case ListView list:
+                        for (int i = 0; i < list.TemplatedItems.Count; i++)
+                        {
+                            var (cell, index) = (list.TemplatedItems[i], i);
+                            var item = (cell as TextCell)?.Text ?? string.Join(" ", Labels((cell as ViewCell)?.View));
+                            text.AppendLine($"{indent}{(Equals(cell.BindingContext, list.SelectedItem) ? "*" : "-")} {item}");
+                            Taps.TryAdd(item, () => list.NotifyRowTapped(index, cell));
+                            Walk((cell as ViewCell)?.View, indent + "  ", true);
+                        }
+                        return;
+                }
+                foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                    Walk(child, indent, inItem);
+            }
+
+            static string Text(Label label) => label.FormattedText?.ToString() ?? label.Text;
+
+            static bool Hidden(Element element) => element == null || element is VisualElement visual && !visual.IsVisible;
+
+            static IEnumerable<string> Labels(Element element) =>
+                Hidden(element) ? new string[0]
+                    : element is Label l ? new[] { Text(l) }
+                    : ((IElementController)element).LogicalChildren.ToList().SelectMany(Labels);
+        }
+
+        // Dialogs asked on the console: the next line answers the first one.
+        class ConsoleDialogs : IDialogHost
+        {
+            static Task<string> Ask(params string[] parts) => Program.Ask(string.Join(" ", parts.Where(p => !string.IsNullOrEmpty(p))));
+
+            public Task Alert(AlertConfig config) => Ask(config.Title, config.Message, $"[{config.OkText}]");
+
+            public async Task<bool> Confirm(ConfirmConfig config) =>
+                await ActionSheet($"{config.Title} {config.Message}".Trim(), config.CancelText, null, new[] { config.OkText }) == config.OkText;
+
+            // The choice the answer names, else cancel.
+            public async Task<string> ActionSheet(string title, string cancel, string destructive, string[] buttons)
+            {
+                var choices = buttons.Append(destructive).Append(cancel).Where(c => c != null).ToArray();
+                var answer = await Ask(title, $"[{string.Join(" / ", choices)}]");
+                return choices.FirstOrDefault(c => c.Equals(answer, OrdinalIgnoreCase)) ?? cancel;
+            }
+
+            public async Task<PromptResult> Prompt(string message, string title, string okText, string cancelText, string placeholder, InputType inputType)
+            {
+                var answer = await Ask(title, message, placeholder, $"[text, or {cancelText}]");
+                return answer.Equals(cancelText, OrdinalIgnoreCase) ? new PromptResult(false, null) : new PromptResult(true, answer);
+            }
+
+            public IDisposable Toast(string message, TimeSpan? duration)
+            {
+                Console.WriteLine("(toast) " + message);
+                return null;
+            }
+
+            public void Progress(ProgressDialog dialog)
+            {
+                lock (progress)
+                {
+                    progress.Remove(dialog);
+                    if (dialog.IsShowing)
+                        progress.Add(dialog);
+                }
+            }
+        }
+    }
+}
