@@ -31,12 +31,12 @@ namespace AndroidHost
         static string printed = "";
         static volatile bool idle = true;
 
-        // The simulator's "serial:" buses on the board's lines; then the launcher activity.
-        public static void Main()
+        // The simulated inverters of the data file named first (or by MIVOVIK_DRIVES; drives.json by default) on the
+        // board's lines, bonded Bluetooth devices and BLE peripherals; then the launcher activity.
+        public static void Main(string[] args)
         {
             var board = new CyviRixJava();
-            foreach (var bus in Simulation.Load().Values.Where(b => b.Name.StartsWith("serial:")))
-                board.Attach(bus.Name.Substring("serial:".Length), new InverterLine(bus));
+            Simulation.Wire(Simulation.Load(args.FirstOrDefault() ?? Environment.GetEnvironmentVariable("MIVOVIK_DRIVES")).Values, board.Attach);
             JniType.Register("com/dorvifen/sdk/CyviRix", () => board);
             UserDialogs.Host = new ConsoleDialogs();
             FilePicker.Host = async what => await Ask(what + ": a path (empty to cancel)") is { Length: > 0 } path ? path : null;

@@ -1,10 +1,12 @@
 // Stand-in for the compressors' inverters: Modbus RTU slaves answering from register tables in drives.json; a bus is named by its transport as "serial:<port path>", "bluetooth:<MAC>" or "ble:<peripheral GUID>".
 using System;
+using System.BluetoothLe;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Threading;
+using Android.Bluetooth;
 
 namespace InverterSimulator
 {
@@ -187,6 +189,29 @@ namespace InverterSimulator
             return document.RootElement.EnumerateArray()
                 .Select(bus => new InverterBus(bus.GetProperty("bus").GetString(), bus.GetProperty("drives").EnumerateArray().Select(ReadDrive).ToArray()))
                 .ToDictionary(bus => bus.Name, StringComparer.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Puts the buses where the app looks for them: a "serial:" bus on the board's line at its path (given to serial),
+        /// a "bluetooth:" bus as a bonded device whose serial port socket is a line to it, and a "ble:" bus in range as a
+        /// peripheral with a UART-like service (the UConnect module's GUIDs) whose write characteristic answers on its read one.
+        /// </summary>
+        public static void Wire(IEnumerable<InverterBus> buses, Action<string, Stream> serial)
+        {
+            foreach (var bus in buses)
+            {
+                var (kind, at, name) = (bus.Name.Split(':', 2)[0], bus.Name.Split(':', 2)[1], bus.Drives.FirstOrDefault()?.Name);
+                if (kind == "serial")
+                    serial(at, new InverterLine(bus));
+                else if (kind == "bluetooth")
+                    BluetoothAdapter.DefaultAdapter.Bond(new BluetoothDevice(name, at, uuid => new InverterLine(bus)));
+                else if (kind == "ble")
+                {
+                    Characteristic read = new(Guid.Parse("00031201-0000-1000-8000-00805F9B0130")), write = new(Guid.Parse("00031202-0000-1000-8000-00805F9B0130"));
+                    write.Written = bytes => { if (bus.Answer(bytes) is byte[] reply) read.Notify(reply); };
+                    BluetoothLE.Current.Adapter.AddPeripheral(new Device(Guid.Parse(at), name, new Service(Guid.Parse("0003ABCD-0000-1000-8000-00805F9B0131"), read, write)));
+                }
+            }
         }
 
         static InverterDrive ReadDrive(JsonElement entry)

@@ -27,7 +27,7 @@ namespace MivoVik.Tests
         }
 
         /// <summary>Creates the launcher activity as the host does, and waits for the app start's screen.</summary>
-        static async Task<NavigationPage> Launch()
+        internal static async Task<NavigationPage> Launch()
         {
             var before = Application.Current;
             new Instrumentation().CallActivityOnCreate(new MainActivity(), null);

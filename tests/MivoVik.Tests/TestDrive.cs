@@ -2,26 +2,29 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using InverterSimulator;
 using MivoVik.Core.Hal.Modbus;
-using MivoVik.Core.Services;
 
 namespace MivoVik.Tests
 {
-    /// <summary>
-    /// Test-side transport with Modbus RTU slaves behind it: answers FC3 and FC6 from register
-    /// tables, an exception 2 for an unknown register, and nothing for an unknown slave.
-    /// </summary>
+    /// <summary>Test-side transport to a simulated bus: hands each frame to the bus whole and records it.</summary>
     public class TestDrive : ModbusSerialPortDevice
     {
         readonly Queue<byte> received = new Queue<byte>();
-        public Dictionary<byte, Dictionary<ushort, ushort>> Slaves { get; } = new Dictionary<byte, Dictionary<ushort, ushort>>();
-        /// <summary>Command registers the drive clears once it has taken the write; the echo then carries 0.</summary>
+        public InverterBus Bus { get; } = new InverterBus("test");
+        /// <summary>The registers of each drive on the bus, by slave address.</summary>
+        public Dictionary<byte, Dictionary<ushort, ushort>> Slaves => Bus.Drives.ToDictionary(d => d.Address, d => d.Registers);
+        /// <summary>Command registers every drive clears once it has taken the write; the echo then carries 0.</summary>
         public HashSet<ushort> SelfClearing { get; } = new HashSet<ushort>();
-        public List<byte[]> Requests { get; } = new List<byte[]>();
+        readonly List<byte[]> requests = new List<byte[]>();
+        /// <summary>The frames written so far, as a copy: the app's loop may be writing while a test looks.</summary>
+        public List<byte[]> Requests { get { lock (requests) return requests.ToList(); } }
 
         public TestDrive Slave(byte address, params (ushort register, ushort value)[] registers)
         {
-            Slaves[address] = registers.ToDictionary(r => r.register, r => r.value);
+            var drive = new InverterDrive(address);
+            foreach (var (register, value) in registers) drive.Registers[register] = value;
+            Bus.Drives.Add(drive);
             return this;
         }
 
@@ -30,29 +33,9 @@ namespace MivoVik.Tests
 
         public override void WriteBytes(byte[] frame)
         {
-            Requests.Add(frame);
-            if (!Slaves.TryGetValue(frame[0], out var registers) || Crc16.ModRtuCrc(frame, 8) != 0) return;
-            ushort register = (ushort)(frame[2] << 8 | frame[3]), value = (ushort)(frame[4] << 8 | frame[5]);
-            var reply = new List<byte> { frame[0], frame[1] };
-            var wanted = Enumerable.Range(register, frame[1] == 3 ? value : 1).Select(r => (ushort)r).ToList();
-            if (!wanted.All(registers.ContainsKey))
-            {
-                reply[1] |= 0x80;
-                reply.Add(2);
-            }
-            else if (frame[1] == 3)
-            {
-                reply.Add((byte)(value * 2));
-                wanted.ForEach(r => reply.AddRange(new[] { (byte)(registers[r] >> 8), (byte)registers[r] }));
-            }
-            else
-            {
-                registers[register] = SelfClearing.Contains(register) ? (ushort)0 : value;
-                reply.AddRange(new[] { frame[2], frame[3], (byte)(registers[register] >> 8), (byte)registers[register] });
-            }
-            var crc = Crc16.ModRtuCrc(reply.ToArray(), reply.Count);
-            reply.AddRange(new[] { (byte)crc, (byte)(crc >> 8) });
-            lock (received) reply.ForEach(received.Enqueue);
+            lock (requests) requests.Add(frame);
+            Bus.Drives.ForEach(d => d.SelfClearing.UnionWith(SelfClearing));
+            lock (received) Array.ForEach(Bus.Answer(frame) ?? new byte[0], received.Enqueue);
         }
 
         public override int AvaliableBytes { get { lock (received) return received.Count; } }

@@ -1189,7 +1189,7 @@ namespace MivoVik.Core.ViewModels
 
             var cancelSyncDataQueue = new CancellationTokenSource();
             var syncDataService = Mvx.IoCProvider.Resolve<ISyncDataService>();
-            syncDataService.SyncInterval = 30;
+            syncDataService.SyncInterval = AppPreference.GetConfig(AppConstants.ConfigKeys.KeyCommandSyncInterval, 30);
             syncDataService.PollSyncDatabase(cancelSyncDataQueue.Token);
 
             // Monitoring loop: each pass drains queued remote commands, polls every reading,

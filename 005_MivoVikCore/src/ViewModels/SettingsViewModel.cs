@@ -70,8 +70,7 @@ namespace MivoVik.Core.ViewModels
             }
 
             AppPreference.SetConfig(AppConstants.ConfigKeys.KeyShowStopButton, StopButtonVisible); 
-            // The sync interval goes to the sync service directly rather than into the preference
-            // store here.
+            AppPreference.SetConfig(AppConstants.ConfigKeys.KeyCommandSyncInterval, SyncInterval);
             Mvx.IoCProvider.Resolve<ISyncDataService>().SyncInterval = SyncInterval;
             NavigationService.Close(this);
         }
