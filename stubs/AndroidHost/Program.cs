@@ -40,6 +40,13 @@ namespace AndroidHost
             JniType.Register("com/dorvifen/sdk/CyviRix", () => board);
             UserDialogs.Host = new ConsoleDialogs();
             FilePicker.Host = async what => await Ask(what + ": a path (empty to cancel)") is { Length: > 0 } path ? path : null;
+            // The replacement backend on a fixed port (the app keeps the URLs of the file list it was
+            // given), its state beside the app's data; the app's service, web and voice hosts point at it.
+            var backend = new MivoVik.Backend.BackendServer(statePath: System.IO.Path.Combine(FileSystem.AppDataDirectory, "backend.json"));
+            backend.Start(5080);
+            MivoVik.Core.Services.AppConstants.ServicePaths.ServiceHost = MivoVik.Core.Services.AppConstants.ServicePaths.WebHost =
+                MivoVik.Core.Services.AppConstants.ServicePaths.VoiceHost = backend.BaseUrl;
+            MivoVik.Core.Services.AppConstants.ServicePaths.StatusHost = new Uri(backend.BaseUrl).Host;
 
             var launcher = Assembly.Load("MivoVik.Forms.Droid").GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             new Instrumentation().CallActivityOnCreate((Activity)Activator.CreateInstance(launcher), null);

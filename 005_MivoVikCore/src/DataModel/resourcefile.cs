@@ -15,6 +15,7 @@ namespace MivoVik.Core.DataModel
     {
         private double percentage;
         private double progress;
+        private DownloadFileStatus status;
         private FileStream fileStream;
         private IDownloadFile downloadFile;
 
@@ -57,7 +58,11 @@ namespace MivoVik.Core.DataModel
         }
 
         [JsonIgnore]
-        public DownloadFileStatus Status { get; private set; }
+        public DownloadFileStatus Status
+        {
+            get => status;
+            private set => SetProperty(ref status, value);
+        }
 
         [JsonIgnore]
         public string LocalPath => downloadFile != null ? DownloadManager.PathNameForDownloadedFile(downloadFile) : string.Empty;

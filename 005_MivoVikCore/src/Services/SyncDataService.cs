@@ -47,6 +47,8 @@ namespace MivoVik.Core.Services
             WatchDogService = watchDogService;
             UserService = userService;
             this.pushyService = pushyService;
+            // The watch items are this service's own, so the watchdog runs from here.
+            WatchDogService.StartWatchDog();
         }
 
         string GetDbPath(string dbName)
@@ -57,12 +59,15 @@ namespace MivoVik.Core.Services
         CompressorCommandDatabase GetCommandDatabase(string dbName)
         {
             // Databases are cached per name so every caller for a serial shares one
-            // CompressorCommandDatabase instance. The dictionary is not locked, and the parallel
-            // per-serial tasks only use distinct names.
-            if (Databases.ContainsKey(dbName)) return Databases[dbName];
-            var db = new CompressorCommandDatabase(GetDbPath(dbName));
-            Databases.Add(dbName, db);
-            return db;
+            // CompressorCommandDatabase instance. The sync pass and the monitoring loop can ask
+            // for the same name at once, so the dictionary is locked.
+            lock (Databases)
+            {
+                if (Databases.ContainsKey(dbName)) return Databases[dbName];
+                var db = new CompressorCommandDatabase(GetDbPath(dbName));
+                Databases.Add(dbName, db);
+                return db;
+            }
         }
 
         /// <summary>
@@ -118,9 +123,9 @@ namespace MivoVik.Core.Services
                 {
                     LogManager.GetCurrentClassLogger().Debug(e);
                 }
-                // SyncInterval is in seconds, so 30 waits 30000 ms. Cancelling during the delay
-                // throws out of the loop, which skips the watch item removal below.
-                await Task.Delay(SyncInterval * 1000, cancellationToken);
+                // SyncInterval is in seconds, so 30 waits 30000 ms. A cancelled wait ends the loop
+                // without throwing, so the watch items are removed below.
+                await Task.Delay(SyncInterval * 1000, cancellationToken).ContinueWith(t => { });
 
             } while (!cancellationToken.IsCancellationRequested);
 

@@ -100,11 +100,12 @@ namespace MivoVik.Core.ViewModels
             // Files are sorted by name before display.
             Files = new ObservableCollection<ResourceFile>(filesToLoad.OrderBy(f => f.FileName));
 
-            // The handler is attached after the collection is built, so it only sees later changes
-            // and never the items added initially.
+            // The collection handler sees later changes; the items added initially get the item
+            // handler here.
             Files.CollectionChanged += Files_CollectionChanged;
             foreach (var item in Files)
             {
+                item.PropertyChanged += item_PropertyChanged;
                 // Each download starts on its own task without awaiting, so several can run at
                 // once and their errors are not observed here.
                 Task.Run(item.Start);
@@ -119,11 +120,10 @@ namespace MivoVik.Core.ViewModels
         {
             base.ViewAppeared();
             filesToLoad = await RemoteFileService.RetriveAllFiles(true);
-            // A null result would throw here, unlike ReloadFiles, which checks for null.
-            if (filesToLoad.Count == 0)
+            if (filesToLoad == null || filesToLoad.Count == 0)
             {
-                // An empty result goes through ReloadFiles, which fetches again behind a loading
-                // dialog.
+                // A failed or empty result goes through ReloadFiles, which fetches again behind a
+                // loading dialog and stops quietly on a second failure.
                 ReloadFiles();
             }
             else
@@ -152,6 +152,7 @@ namespace MivoVik.Core.ViewModels
 
         private void item_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            if (e.PropertyName == nameof(ResourceFile.Status)) openFileCommand?.RaiseCanExecuteChanged();
         }
 
         #endregion

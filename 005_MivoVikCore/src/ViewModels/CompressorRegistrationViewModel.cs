@@ -19,8 +19,8 @@ using Xamarin.Forms;
 namespace MivoVik.Core.ViewModels
 {
     /// <summary>
-    /// Registers a compressor by invoice number. CurrentStep names the visible step ("StepTwo",
-    /// "StepThree") and starts at "StepThree".
+    /// Registers a compressor by invoice number. CurrentStep names the visible step ("StepOne",
+    /// "StepTwo", "StepThree") and starts at "StepOne", the invoice form.
     /// </summary>
     public class CompressorRegistrationViewModel : BaseViewModel
     {
@@ -31,7 +31,7 @@ namespace MivoVik.Core.ViewModels
 
         public CompressorRegistrationViewModel(IMvxNavigationService navigationService, IRemoteDataService remoteDataService, IMediaService mediaService) : base(navigationService)
         {
-            CurrentStep = "StepThree";
+            CurrentStep = "StepOne";
             this.remoteDataService = remoteDataService;
             this.mediaService = mediaService;
         }
@@ -150,11 +150,11 @@ namespace MivoVik.Core.ViewModels
 
         /// <summary>
         /// No response means step three; an empty serial list means step two; otherwise the first
-        /// serial is stored locally and drives navigation.
+        /// serial is stored locally with the invoice's model, which drives navigation.
         /// </summary>
         private async Task CheckInvoice()
         {
-            GetOrAssignSerialResponse response = await remoteDataService.GetOrAssignSerial(0, "justatest");
+            GetOrAssignSerialResponse response = await remoteDataService.GetOrAssignSerial(0, InvoiceNumber);
             if (response != null)
             {
                 ObservableCollection<GetOrAssignSerialResponse.Serial> serials = new ObservableCollection<GetOrAssignSerialResponse.Serial>(response.Serials);
@@ -169,7 +169,7 @@ namespace MivoVik.Core.ViewModels
                     // where it is.
                     if (int.TryParse(serialData.SerialNumber, out int serialNumber))
                     {
-                        await LocalData.PutSerialNumber(serialNumber, serialData.Model);
+                        await LocalData.PutSerialNumber(serialNumber, response.Model);
                         OpenViewByCompressorModel(serialNumber);
                     }
                 }

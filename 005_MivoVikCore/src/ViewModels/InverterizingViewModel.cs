@@ -24,6 +24,7 @@ namespace MivoVik.Core.ViewModels
     public class InverterizingViewModel : BaseViewModel
     {
         string currentStep;
+        string invoiceNumber;
 
         private readonly IRemoteDataService remoteDataService;
         private readonly IMediaService mediaService;
@@ -65,12 +66,12 @@ namespace MivoVik.Core.ViewModels
         }
 
         /// <summary>
-        /// Setting CurrentStep here fires OnStepChanged, so step two's setup and the invoice lookup
-        /// run at once, before the commands exist.
+        /// Starts at step one, where the invoice number is entered; setting CurrentStep fires
+        /// OnStepChanged before the commands exist.
         /// </summary>
         public override Task Initialize()
         {
-            CurrentStep = "StepTwo";
+            CurrentStep = "StepOne";
             SetupCommands();
             return base.Initialize();
         }
@@ -131,7 +132,7 @@ namespace MivoVik.Core.ViewModels
         async void CheckInvoice()
         {
             ContactLoadState = LayoutState.Loading;
-            var resp = await remoteDataService.GetOrAssignSerial(invoiceNumber: "justatest");
+            var resp = await remoteDataService.GetOrAssignSerial(invoiceNumber: InvoiceNumber);
             if (resp != null)
             {
                 // Contacts and Serials are new collections each time, so old selections stay
@@ -149,6 +150,12 @@ namespace MivoVik.Core.ViewModels
         void ProceedStepOne()
         {
             CurrentStep = "StepTwo";
+        }
+
+        public string InvoiceNumber
+        {
+            get => invoiceNumber;
+            set => SetProperty(ref invoiceNumber, value);
         }
 
         public ICommand CheckInvoiceCommand

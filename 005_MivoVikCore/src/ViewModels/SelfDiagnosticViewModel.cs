@@ -47,12 +47,12 @@ namespace MivoVik.Core.ViewModels
 
                     if (opStr == StrCancel)
                     {
-                        // Cancel closes the screen, but execution still continues to the request
-                        // below.
+                        // Cancel closes the screen and sends no request.
                         if (CloseCommand.CanExecute())
                         {
                             CloseCommand.Execute();
                         }
+                        return;
                     }
                     else
                     {

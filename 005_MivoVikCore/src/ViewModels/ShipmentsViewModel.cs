@@ -50,9 +50,10 @@ namespace MivoVik.Core.ViewModels
             UserDialogs.ShowLoading(StrLoading);
             var response = await PaymentService.GetTransportationData(serialNumber);
 
-            // The list is replaced rather than cleared so the setter raises the visibility
-            // notifications; a null response leaves it empty, so the "no shipments" view shows.
-            TransportationGroups = new ObservableCollection<TransportationDataGroup>();
+            // The groups are built first and the list replaced once, so the setter raises the
+            // visibility notifications for the filled list; a null response leaves it empty, so the
+            // "no shipments" view shows.
+            var groups = new ObservableCollection<TransportationDataGroup>();
             if (response != null)
             {
                 response.TransportationDatas
@@ -64,7 +65,7 @@ namespace MivoVik.Core.ViewModels
                     {
                         TransportationDataGroup tdg =
                             new TransportationDataGroup(g, StrShipmentsFor + g.Key);
-                        TransportationGroups.Add(tdg);
+                        groups.Add(tdg);
                     });
                 TransportationDataGroup generalParts = new TransportationDataGroup(response.TransportationDatas
                     .Where(data => data.RecordType == 2)
@@ -72,7 +73,7 @@ namespace MivoVik.Core.ViewModels
                 // Empty groups are left out so no heading is shown without any rows.
                 if (generalParts.Count > 0)
                 {
-                    TransportationGroups.Add(generalParts);
+                    groups.Add(generalParts);
                 }
 
                 TransportationDataGroup tdg3 = new TransportationDataGroup(response.TransportationDatas
@@ -80,10 +81,11 @@ namespace MivoVik.Core.ViewModels
                     .SelectMany(data => data.TransportationDetails), StrCompressors);
                 if (tdg3.Count>0)
                 {
-                    TransportationGroups.Add(tdg3);
+                    groups.Add(tdg3);
                 }
             }
 
+            TransportationGroups = groups;
             UserDialogs.HideLoading();
         }
         
