@@ -36,9 +36,7 @@ namespace MivoVik.Tests
     {
         readonly BackendServer server = new BackendServer();
         readonly string[] hosts = { AppConstants.ServicePaths.ServiceHost, AppConstants.ServicePaths.WebHost, AppConstants.ServicePaths.VoiceHost, AppConstants.ServicePaths.StatusHost };
-        readonly Dialogs dialogs = new Dialogs();
         readonly Browser browser = new Browser();
-        readonly Media media = new Media();
         TestDrive drive;
         HomeViewModel home;
 
@@ -47,10 +45,7 @@ namespace MivoVik.Tests
             server.Start();
             Point(server.BaseUrl, server.BaseUrl, server.BaseUrl, new Uri(server.BaseUrl).Host);
             TestApp.Start();
-            UserDialogs.Host = dialogs;
             Mvx.IoCProvider.RegisterSingleton<IMvxWebBrowserTask>(browser);
-            Mvx.IoCProvider.RegisterSingleton<IMediaService>(media);
-            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<ISoftwareUpdateService, Updates>();
             Mvx.IoCProvider.RegisterSingleton<IDownloadManager>(new DownloadManager
             {
                 PathNameForDownloadedFile = f => Path.Combine(FileSystem.AppDataDirectory, "downloads", Path.GetFileName(new Uri(f.Url).LocalPath))
@@ -173,8 +168,9 @@ namespace MivoVik.Tests
             foreach (var file in screen.Files)
             {
                 await ((IMvxAsyncCommand)open).ExecuteAsync(file);
-                Assert.Equal(file.LocalPath, media.Opened);
-                Assert.Equal((string)server.State["files"].Single(f => (string)f["fileName"] == file.FileName)["body"], File.ReadAllText(media.Opened));
+                var opened = ((TestMediaService)Mvx.IoCProvider.Resolve<IMediaService>()).Opened;
+                Assert.Equal(file.LocalPath, opened);
+                Assert.Equal((string)server.State["files"].Single(f => (string)f["fileName"] == file.FileName)["body"], File.ReadAllText(opened));
             }
         }
 
@@ -202,17 +198,17 @@ namespace MivoVik.Tests
         public async Task TheTicketPageOpensForAPickedSerialAndACancelledPickSendsNothing()
         {
             await LocalData.PutSerialNumber(100231, "D");
-            dialogs.Choices.Enqueue("100231");
+            TestApp.Dialogs.Choices.Enqueue("100231");
             await ((IMvxAsyncCommand)(await TestApp.Show<HomeViewModel>()).GotoRoboServPageCommand).ExecuteAsync();
             Assert.Equal(server.BaseUrl + "/ticket/T5001", Assert.IsType<WebBrowserViewModel>(Shown).StartUrl);
 
-            var loadings = dialogs.Loading.Count;
+            var loadings = TestApp.Dialogs.Loading.Count;
             var cancelled = await TestApp.Show<SelfDiagnosticViewModel, SelfDiagnosticParameters>(new SelfDiagnosticParameters());
             await TestApp.Until(() => !TestApp.Presenter.Shown.Contains(cancelled));
             await TestApp.Show<SelfDiagnosticViewModel, SelfDiagnosticParameters>(new SelfDiagnosticParameters { SerialNumber = 100231 });
-            await TestApp.Until(() => browser.Urls.Count == 1 && dialogs.Loading.Count >= loadings + 2);
+            await TestApp.Until(() => browser.Urls.Count == 1 && TestApp.Dialogs.Loading.Count >= loadings + 2);
             Assert.Equal(server.BaseUrl + "/ticket/T5002", browser.Urls[0]);
-            Assert.Equal(new[] { true, false }, dialogs.Loading.Skip(loadings));
+            Assert.Equal(new[] { true, false }, TestApp.Dialogs.Loading.Skip(loadings));
         }
 
         [Fact]
@@ -220,7 +216,7 @@ namespace MivoVik.Tests
         {
             server.State["appVersions"][0]["version"] = "1.2.0";
             await TestApp.Show<HomeViewModel>();
-            var updates = (Updates)Mvx.IoCProvider.Resolve<ISoftwareUpdateService>();
+            var updates = (TestSoftwareUpdateService)Mvx.IoCProvider.Resolve<ISoftwareUpdateService>();
 
             await TestApp.Until(() => updates.Offered != null);
             Assert.Equal("1.2.0", updates.Offered.Version);
@@ -304,7 +300,7 @@ namespace MivoVik.Tests
             await Continue(intro, 999999);
             var registration = await TestApp.Show<CompressorRegistrationViewModel>();
             await ((IMvxAsyncCommand)registration.StepOneCommand).ExecuteAsync();
-            Assert.Equal(new[] { "Invalid serial number", "Invoice number is required" }, dialogs.Shown);
+            Assert.Equal(new[] { "Invalid serial number", "Invoice number is required" }, TestApp.Dialogs.Shown);
 
             server.Dispose();
             await Continue(intro, 100231);
@@ -312,18 +308,11 @@ namespace MivoVik.Tests
             registration.InvoiceNumber = "INV-24017";
             await ((IMvxAsyncCommand)registration.StepOneCommand).ExecuteAsync();
             Assert.Equal("StepThree", registration.CurrentStep);
-            var loadings = dialogs.Loading.Count;
+            var loadings = TestApp.Dialogs.Loading.Count;
             var manuals = await TestApp.Show<DownloadManualViewModel, FileFilterParameters>(new FileFilterParameters { CompressorType = "All", Language = "" });
-            await TestApp.Until(() => dialogs.Loading.Count == loadings + 2);
+            await TestApp.Until(() => TestApp.Dialogs.Loading.Count == loadings + 2);
             Assert.Null(manuals.Files);
             Assert.Equal(manuals, Shown);
-        }
-
-        /// <summary>Also records each loading dialog shown (true) and hidden (false).</summary>
-        class Dialogs : TestDialogs, IDialogHost
-        {
-            public List<bool> Loading { get; } = new List<bool>();
-            void IDialogHost.Progress(ProgressDialog dialog) { lock (Loading) Loading.Add(dialog.IsShowing); }
         }
 
         class Browser : IMvxWebBrowserTask
@@ -332,17 +321,5 @@ namespace MivoVik.Tests
             public void ShowWebPage(string url) => Urls.Add(url);
         }
 
-        class Media : TestMediaService
-        {
-            public string Opened { get; private set; }
-            public override Task OpenFile(string path) { Opened = path; return Task.CompletedTask; }
-        }
-
-        class Updates : TestSoftwareUpdateService
-        {
-            public Updates(IProxyService proxyService, ILocalDataService localDataService) : base(proxyService, localDataService) { }
-            public UpdateInfo Offered { get; private set; }
-            public override void UpdateProduct(UpdateInfo updateInfo) => Offered = updateInfo;
-        }
     }
 }

@@ -106,7 +106,9 @@ namespace MivoVik.Tests
         public Task<PromptResult> Prompt(string message, string title, string okText, string cancelText, string placeholder, InputType inputType) =>
             Task.FromResult(Prompts.Dequeue());
         public IDisposable Toast(string message, TimeSpan? duration) { Shown.Add(message); return null; }
-        public void Progress(ProgressDialog dialog) { }
+        /// <summary>Each loading dialog shown (true) and hidden (false).</summary>
+        public List<bool> Loading { get; } = new List<bool>();
+        public void Progress(ProgressDialog dialog) { lock (Loading) Loading.Add(dialog.IsShowing); }
     }
 
     public class TestHardwareService : HardwareService
@@ -120,7 +122,8 @@ namespace MivoVik.Tests
     public class TestMediaService : MediaService
     {
         public override bool FileExists(string path) => File.Exists(path);
-        public override Task OpenFile(string path) => Task.CompletedTask;
+        public string Opened { get; private set; }
+        public override Task OpenFile(string path) { Opened = path; return Task.CompletedTask; }
     }
 
     public class TestUserService : UserService
@@ -131,6 +134,7 @@ namespace MivoVik.Tests
     public class TestSoftwareUpdateService : SoftwareUpdateService
     {
         public TestSoftwareUpdateService(IProxyService proxyService, ILocalDataService localDataService) : base(proxyService, localDataService) { }
-        public override void UpdateProduct(UpdateInfo updateInfo) { }
+        public UpdateInfo Offered { get; private set; }
+        public override void UpdateProduct(UpdateInfo updateInfo) => Offered = updateInfo;
     }
 }
