@@ -1,6 +1,7 @@
 // Stands in for the Android system that runs the app: creates the launcher activity and calls OnCreate, shows the screen as text, and takes the user's taps, typing and answers as lines.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -35,6 +36,9 @@ namespace AndroidHost
         // board's lines, bonded Bluetooth devices and BLE peripherals; then the launcher activity.
         public static void Main(string[] args)
         {
+            // A phone always has a language: en-US where this machine's culture is the invariant one (LANG=C).
+            if (CultureInfo.CurrentCulture.Name == "")
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
             var board = new CyviRixJava();
             Simulation.Wire(Simulation.Load(args.FirstOrDefault() ?? Environment.GetEnvironmentVariable("MIVOVIK_DRIVES")).Values, board.Attach);
             JniType.Register("com/dorvifen/sdk/CyviRix", () => board);
@@ -175,11 +179,14 @@ namespace AndroidHost
                 {
                     text.AppendLine($"== {(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ==");
                     foreach (var item in page.ToolbarItems)
-                        Button("", item.Text, item.IsEnabled, ((IMenuItemController)item).Activate);
+                        Button("", item.Text ?? (item.IconImageSource as FileImageSource)?.File, item.IsEnabled, ((IMenuItemController)item).Activate);
                     Walk(page, "", false);
                 }
                 foreach (var popup in PopupHost.Shown)
                 {
+                    // the page under a popup takes no taps
+                    Taps.Clear();
+                    Fields.Clear();
                     text.AppendLine("-- popup --");
                     Walk(popup.Content, "", false);
                 }
@@ -198,10 +205,17 @@ namespace AndroidHost
 
             public override string ToString() => text.ToString();
 
-            void Button(string indent, string name, bool enabled, Action tap)
+            void Button(string indent, string name, bool enabled, Action tap) =>
+                text.AppendLine($"{indent}[ {Tappable(string.IsNullOrEmpty(name) ? "image" : name, enabled ? tap : () => { })} ]" + (enabled ? "" : " (disabled)"));
+
+            // A name that no other tappable thing on the screen has: the text, numbered from its second one on.
+            string Tappable(string name, Action tap)
             {
-                text.AppendLine($"{indent}[ {name} ]" + (enabled ? "" : " (disabled)"));
-                Taps.TryAdd(name ?? "", enabled ? tap : () => { });
+                var unique = name;
+                for (var i = 2; Taps.ContainsKey(unique); i++)
+                    unique = $"{name} {i}";
+                Taps.Add(unique, tap);
+                return unique;
             }
 
             // Without a name of its own, a field or switch takes the label before it (printed with it only).
@@ -210,11 +224,11 @@ namespace AndroidHost
                 if (string.IsNullOrEmpty(name) && text.Length == labelEnd)
                     text.Length = labelAt;
                 name = string.IsNullOrEmpty(name) ? label : name;
+                if (tap != null)
+                    name = Tappable(name, tap);
                 text.AppendLine($"{indent}{name}: {value}");
                 if (type != null)
                     Fields.TryAdd(name, type);
-                if (tap != null)
-                    Taps.TryAdd(name, tap);
             }
 
             void Walk(Element element, string indent, bool inItem)
@@ -228,17 +242,16 @@ namespace AndroidHost
                         var tap = l.GestureRecognizers.Concat(l.FormattedText?.Spans.SelectMany(s => s.GestureRecognizers) ?? new IGestureRecognizer[0])
                             .OfType<TapGestureRecognizer>().FirstOrDefault();
                         labelAt = text.Length;
+                        var name = tap == null ? label : Tappable(label, () => tap.SendTapped(l));
                         if (!inItem && !string.IsNullOrEmpty(label))
-                            text.AppendLine(indent + label + (tap == null ? "" : " (tap)"));
+                            text.AppendLine(indent + name + (tap == null ? "" : " (tap)"));
                         labelEnd = text.Length;
-                        if (tap != null)
-                            Taps.TryAdd(label ?? "", () => tap.SendTapped(l));
                         return;
                     case Xamarin.Forms.Button b:
                         Button(indent, b.Text, b.IsEnabled, ((IButtonController)b).SendClicked);
                         return;
                     case ImageButton b:
-                        Button(indent, b.CommandParameter?.ToString() ?? label, b.IsEnabled, ((IButtonController)b).SendClicked);
+                        Button(indent, b.CommandParameter?.ToString(), b.IsEnabled, ((IButtonController)b).SendClicked);
                         return;
                     case InputView input:
                         Field(indent, input.Placeholder, $"[{input.Text}]", value => input.Text = value);
@@ -250,22 +263,37 @@ namespace AndroidHost
                         Field(indent, p.Title, $"[{(p.SelectedIndex < 0 ? "" : p.Items[p.SelectedIndex])}] of {string.Join(" | ", p.Items)}",
                             value => p.SelectedIndex = p.Items.IndexOf(p.Items.FirstOrDefault(i => i.Equals(value, OrdinalIgnoreCase))));
                         return;
+                    case MivoVik.Forms.UI.Controls.LMGaugeView gauge:
+                        text.AppendLine($"{indent}({gauge.Value.ToString(gauge.DecimalFormat ? "0.0" : "0")} {gauge.UnitOfMeasurement})");
+                        return;
                     case WebView web:
                         text.AppendLine($"{indent}<web page {(web.Source as UrlWebViewSource)?.Url}>");
                         return;
                     case ListView list:
-                        for (int i = 0; i < list.TemplatedItems.Count; i++)
-                        {
-                            var (cell, index) = (list.TemplatedItems[i], i);
-                            var item = (cell as TextCell)?.Text ?? string.Join(" ", Labels((cell as ViewCell)?.View));
-                            text.AppendLine($"{indent}{(Equals(cell.BindingContext, list.SelectedItem) ? "*" : "-")} {item}");
-                            Taps.TryAdd(item, () => list.NotifyRowTapped(index, cell));
-                            Walk((cell as ViewCell)?.View, indent + "  ", true);
-                        }
+                        Rows(list, list.TemplatedItems, indent, -1);
                         return;
                 }
                 foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                     Walk(child, indent, inItem);
+            }
+
+            // A list's rows; a grouped list's group headers, each with its group's rows under it.
+            void Rows(ListView list, ITemplatedItemsList<Cell> cells, string indent, int group)
+            {
+                for (int i = 0; i < cells.Count; i++)
+                {
+                    var (cell, index) = (cells[i], i);
+                    var item = (cell as TextCell)?.Text ?? string.Join(" ", Labels((cell as ViewCell)?.View));
+                    if (list.IsGroupingEnabled && group < 0)
+                    {
+                        text.AppendLine($"{indent}{item}:");
+                        Rows(list, cells.GetGroup(i), indent + "  ", i);
+                        continue;
+                    }
+                    item = Tappable(item, group < 0 ? () => list.NotifyRowTapped(index, cell) : () => list.NotifyRowTapped(group, index, cell));
+                    text.AppendLine($"{indent}{(Equals(cell.BindingContext, list.SelectedItem) ? "*" : "-")} {item}");
+                    Walk((cell as ViewCell)?.View, indent + "  ", true);
+                }
             }
 
             static string Text(Label label) => label.FormattedText?.ToString() ?? label.Text;

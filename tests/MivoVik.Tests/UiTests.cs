@@ -100,7 +100,12 @@ namespace MivoVik.Tests
         [Fact]
         public async Task HomeTextsFollowTheReadings()
         {
+            var webHost = AppConstants.ServicePaths.WebHost;
+            AppConstants.ServicePaths.WebHost = "http://127.0.0.1"; // reachable: Home starts without an alert
             var home = (HomeView)(await StartForms()).CurrentPage;
+            var alert = (VisualElement)All(home).OfType<Button>().Single(b => b.Text == "OK").Parent;
+            var hiddenWithoutAlert = !alert.IsVisible;
+            AppConstants.ServicePaths.WebHost = webHost;
             Assert.Contains("?", Texts(home));
 
             home.ViewModel.DcVoltage = 564;
@@ -111,6 +116,9 @@ namespace MivoVik.Tests
 
             Tap(home, "Bar");
             Assert.Contains("PSI", Texts(home));
+
+            home.ViewModel.ShowAlert("Input voltage low", "380 V");
+            Assert.Equal((true, true), (hiddenWithoutAlert, alert.IsVisible));
         }
 
         [Fact]
