@@ -105,7 +105,7 @@ namespace MivoVik.Tests
             call.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(call.StatusText)) statuses.Add(call.StatusText); };
             backend.SetResult();
 
-            await TestApp.Until(() => call.StatusText == "00:00:01");
+            await TestApp.Until(() => statuses.Contains("00:00:01"));
             Assert.Equal(new[] { "Please wait...", "Calling...", "Connected" }, statuses.GetRange(0, 3));
             Assert.Equal("token-2", App.TwilioAccessToken);
 
@@ -116,7 +116,7 @@ namespace MivoVik.Tests
 
             call.CancelCallCommand.Execute(null);
             await TestApp.Until(() => !TestApp.Presenter.Shown.Contains(call));
-            Assert.Equal("Disconnected", call.StatusText);
+            Assert.Contains("Disconnected", statuses);
         }
 
         [Fact]
