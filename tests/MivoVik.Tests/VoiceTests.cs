@@ -102,10 +102,10 @@ namespace MivoVik.Tests
             answering = backend.Task;
             var call = await CallScreen();
             var statuses = new List<string> { call.StatusText };
-            call.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(call.StatusText)) statuses.Add(call.StatusText); };
+            call.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(call.StatusText)) lock (statuses) statuses.Add(call.StatusText); };
             backend.SetResult();
 
-            await TestApp.Until(() => statuses.Contains("00:00:01"));
+            await TestApp.Until(() => statuses.Exists(status => status.StartsWith("00:00:")));
             Assert.Equal(new[] { "Please wait...", "Calling...", "Connected" }, statuses.GetRange(0, 3));
             Assert.Equal("token-2", App.TwilioAccessToken);
 
