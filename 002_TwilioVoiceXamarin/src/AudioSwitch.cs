@@ -52,11 +52,11 @@ namespace Twilio.Voice.Xamarin
         #region public methods
 
         /// <summary>
-        /// Each call builds a fresh native switch and replaces the previous one without stopping
-        /// it.
+        /// Each call builds a fresh native switch, stopping the previous one first.
         /// </summary>
         public void Start()
         {
+            Stop();
             _nativeSwitch = new Com.Twilio.Audioswitch.AudioSwitch(Android.App.Application.Context);
             _nativeSwitch.LoggingEnabled = true;
             // The listener converts native devices to wrappers before raising AudioDeviceChanged,
@@ -73,13 +73,14 @@ namespace Twilio.Voice.Xamarin
         }
 
         /// <summary>
-        /// Stops and then disposes the native switch; after this, Activate, Deactivate,
-        /// SelectDevice and AvailableAudioDevices act on a disposed object.
+        /// Stops and then disposes the native switch, once; after this, Activate, Deactivate,
+        /// SelectDevice and AvailableAudioDevices need a new Start.
         /// </summary>
         public void Stop()
         {
-            _nativeSwitch.Stop();
-            _nativeSwitch.Dispose();
+            _nativeSwitch?.Stop();
+            _nativeSwitch?.Dispose();
+            _nativeSwitch = null!;
         }
 
         public void Activate()
@@ -120,7 +121,7 @@ namespace Twilio.Voice.Xamarin
         #region IDisposable
 
         /// <summary>
-        /// Dispose simply calls Stop, so it throws if Start was never called.
+        /// Dispose simply calls Stop, which does nothing once stopped or before Start.
         /// </summary>
         public void Dispose()
         {

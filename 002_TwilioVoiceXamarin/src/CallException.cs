@@ -37,16 +37,15 @@ namespace Twilio.Voice.Xamarin
 
         public int ErrorCode { get; set; }
         /// <summary>
-        /// Hides Exception.Message, so code that reads the value through a base Exception reference
-        /// sees the default message, not this one.
+        /// Hides Exception.Message with the same text, which the base constructor is given too.
         /// </summary>
         public new string Message { get; set; }
         public string Explanation { get; set; }
 
         /// <summary>
-        /// The base constructor gets no message; the text is kept only in the hiding property.
+        /// The base constructor gets the message as well, so a base Exception reference reads it.
         /// </summary>
-        public CallException(int errorCode, string errorMessage, string explanation) : base()
+        public CallException(int errorCode, string errorMessage, string explanation) : base(errorMessage)
         {
             ErrorCode = errorCode;
             Message = errorMessage;
