@@ -73,6 +73,11 @@ namespace MivoVik.Tests
                 await show();
                 Assert.IsType(pageType, pushed);
                 Assert.Equal(pageType.Name.Replace("View", "ViewModel"), pushed.BindingContext.GetType().Name);
+                if (pushed is PaymentView payment)
+                {
+                    payment.ViewModel.ServiceParts.Add(new ServicePart());
+                    Assert.Equal(2 * 36 * 3, payment.FindByName<ListView>("ServicePartsCollection").HeightRequest);
+                }
             }
         }
 

@@ -9,6 +9,9 @@ namespace MivoVik.Forms.UI.Views
 {
     public partial class PaymentView : BaseContentPage<PaymentViewModel>
     {
+        // The collection the page listens to, so the handler can leave it when it is replaced.
+        System.Collections.Specialized.INotifyCollectionChanged serviceParts;
+
         public PaymentView()
         {
             InitializeComponent();
@@ -20,8 +23,8 @@ namespace MivoVik.Forms.UI.Views
             // Watching the ServiceParts property lets the page resubscribe when the whole
             // collection is replaced.
             ViewModel.PropertyChanged += ViewModel_PropertyChanged;
-            // Sizes the list once for whatever ItemsSource is already set.
-            AdjustCollection();
+            // Listens to a collection that is already set, and sizes the list for it.
+            ViewModel_PropertyChanged(ViewModel, new System.ComponentModel.PropertyChangedEventArgs(nameof(ViewModel.ServiceParts)));
         }
 
         private void ServiceParts_CollectionChanged(object sender,
@@ -37,9 +40,10 @@ namespace MivoVik.Forms.UI.Views
             {
                 if (ViewModel.ServiceParts != null)
                 {
-                    // Removing the handler before adding it stops it from being attached twice to
-                    // the same collection.
-                    ViewModel.ServiceParts.CollectionChanged -= ServiceParts_CollectionChanged;
+                    // The handler leaves the collection it was on before it joins the new one, so
+                    // it is never attached twice or left on an old collection.
+                    if (serviceParts != null) serviceParts.CollectionChanged -= ServiceParts_CollectionChanged;
+                    serviceParts = ViewModel.ServiceParts;
                     ViewModel.ServiceParts.CollectionChanged += ServiceParts_CollectionChanged;
                 }
 
