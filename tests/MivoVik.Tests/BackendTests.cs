@@ -105,6 +105,10 @@ namespace MivoVik.Tests
             await Continue(intro, 100318);
             Assert.EndsWith("%22100318%22%7D", Assert.IsType<PinGeneratorViewModel>(Shown).StartUrl);
             Assert.Equal("X", await LocalData.GetCompressorModel(100318));
+
+            // a record stored before models existed is given model "D" before any query sees it
+            await LocalData.PutCompressorInfo(new CompressorInfo { SerialNumber = 100100 });
+            Assert.Contains(100100, await new LocalDataService(new AppPreferenceService()).GetSerialNumbersByModel("D"));
         }
 
         [Fact]
@@ -246,6 +250,9 @@ namespace MivoVik.Tests
             await TestApp.Until(() => home.UpTime == 1851);
             await Mvx.IoCProvider.Resolve<ISyncDataService>().SyncDatabase();
             drive.Slaves[0x0A][0xF607] = 1852;
+            // storing the serial again, as every connect does, keeps the id the sync stored
+            await LocalData.PutSerialNumber(100231, "D");
+            Assert.Equal("5jq9L0bi", await LocalData.GetSerialIdBySerialNumber(100231));
 
             await TestApp.Until(() => home.HoursLeftToService == 148);
             Assert.Equal("4/2027", home.ServiceOverDueDate);
@@ -260,12 +267,12 @@ namespace MivoVik.Tests
         {
             var parts = await Mvx.IoCProvider.Resolve<IRemoteDataService>().GetServiceParts(100231, 2000);
             var payment = await TestApp.Show<PaymentViewModel, PaymentPageParameter>(new PaymentPageParameter { Data = parts, SerialNumber = 100231 });
-            (payment.PoNumber, payment.CustomerEmail, payment.ShipTo, payment.BillTo) = ("PO-7", "buyer@harbor.example", "Dock-4", "HQ");
+            (payment.PoNumber, payment.CustomerEmail, payment.ShipTo, payment.BillTo) = ("PO-7", "buyer@harbor.example", "Dock 4 & 5", "HQ");
             await ((IMvxAsyncCommand)payment.SubmitCommand).ExecuteAsync();
 
             var quote = server.State["quotes"].Single();
             Assert.Equal((string)quote["PaymentPage"], browser.Urls.Single());
-            Assert.Equal((186.5m, 186.5m, "PO-7", false), (payment.SubTotal, (decimal)quote["itemtotal"], (string)quote["ponum"], (bool)quote["paid"]));
+            Assert.Equal((186.5m, 186.5m, "PO-7", "Dock 4 & 5", false), (payment.SubTotal, (decimal)quote["itemtotal"], (string)quote["ponum"], (string)quote["shipto"], (bool)quote["paid"]));
         }
 
         [Fact]
@@ -305,6 +312,10 @@ namespace MivoVik.Tests
             server.Dispose();
             await Continue(intro, 100231);
             Assert.Empty(await LocalData.GetAllSerialNumbers());
+            Assert.Null(await LocalData.GetSerialIdBySerialNumber(100231));
+            await LocalData.PutSerialId(100231, "5jq9L0bi");
+            await LocalData.PutInverterId(100231, 0x0A);
+            Assert.Null(await Mvx.IoCProvider.Resolve<IPaymentService>().GetSalesTax("C100", true));
             registration.InvoiceNumber = "INV-24017";
             await ((IMvxAsyncCommand)registration.StepOneCommand).ExecuteAsync();
             Assert.Equal("StepThree", registration.CurrentStep);
@@ -313,6 +324,11 @@ namespace MivoVik.Tests
             await TestApp.Until(() => TestApp.Dialogs.Loading.Count == loadings + 2);
             Assert.Null(manuals.Files);
             Assert.Equal(manuals, Shown);
+
+            var feedback = await TestApp.Show<FeedbackViewModel>();
+            await ((IMvxAsyncCommand)feedback.SubmitFeedBackCommand).ExecuteAsync();
+            Assert.False(TestApp.Dialogs.Loading.Last());
+            Assert.Equal(feedback, Shown);
         }
 
         class Browser : IMvxWebBrowserTask

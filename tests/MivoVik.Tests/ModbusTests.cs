@@ -20,6 +20,9 @@ namespace MivoVik.Tests
             Assert.Equal(ErrorCode.NoError, read.Error);
             Assert.Equal(300, read.ValueAt<int>(0));
             Assert.Equal(7, read.ValueAt<int>(1));
+            // a one-register reply's byte count 2 first looks like a short frame, whose CRC fails
+            var blocking = slave.SendFixedSizeCommand(ModbusFunctionCode.ReadHoldingRegisters, 0x0000, 1);
+            Assert.Equal((ErrorCode.NoError, 300), (blocking.Error, blocking.ValueAt<int>(0)));
 
             var write = await slave.SendFixedSizeCommandAsync(ModbusFunctionCode.WriteSingleRegister, 0x0001, 42);
             Assert.Equal(ErrorCode.NoError, write.Error);

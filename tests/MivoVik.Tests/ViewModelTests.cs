@@ -57,21 +57,27 @@ namespace MivoVik.Tests
             Assert.Equal((int)PressureUnit.Bar, new AppPreferenceService().GetConfig("PressureUnit", -1));
         }
 
-        [Fact]
-        public async Task HomeWritesATypedSetPointAndNothingOnCancelOrBadInput()
+        /// <summary>Home connected to the drive on the saved serial port.</summary>
+        static async Task<HomeViewModel> ConnectedHome(TestDrive drive)
         {
             TestApp.Start();
             var preferences = new AppPreferenceService();
             preferences.SetConfig("SelectedDeviceType", (int)DeviceType.SerialPort);
             preferences.SetConfig("SelectedDeviceName", Port.Name);
+            MvvmCross.Mvx.IoCProvider.RegisterSingleton<Core.Hal.Modbus.ModbusSerialPortDevice>(drive);
+            var home = await TestApp.Show<HomeViewModel>();
+            await ((IMvxAsyncCommand)home.ConnectCommand).ExecuteAsync();
+            Assert.True(home.IsConnected);
+            return home;
+        }
+
+        [Fact]
+        public async Task HomeWritesATypedSetPointAndNothingOnCancelOrBadInput()
+        {
             var drive = new TestDrive().Slave(0x0A, (0x8100, 0), (0xFC00, 12), (0xFC01, 345), (0xFC10, 80), (0x7028, 75),
                 (0x1004, 0), (0x7029, 0), (0xF607, 0), (0x1002, 0), (0x7021, 0), (0x1001, 0), (0x7005, 0), (0xC10A, 0),
                 (0x8000, 0), (0x3000, 0), (0xFC0C, 0), (0xB001, 0), (0xB002, 0), (0xF015, 0));
-            MvvmCross.Mvx.IoCProvider.RegisterSingleton<Core.Hal.Modbus.ModbusSerialPortDevice>(drive);
-            var home = await TestApp.Show<HomeViewModel>();
-
-            await ((IMvxAsyncCommand)home.ConnectCommand).ExecuteAsync();
-            Assert.True(home.IsConnected);
+            var home = await ConnectedHome(drive);
             int Passes() => drive.Requests.Count(r => r[2] == 0x70 && r[3] == 0x28);
 
             TestApp.Dialogs.Prompts.Enqueue(new PromptResult(true, "7.5"));
@@ -88,6 +94,43 @@ namespace MivoVik.Tests
 
             await ((IMvxAsyncCommand)home.ConnectCommand).ExecuteAsync();
             Assert.False(home.IsConnected);
+        }
+
+        [Fact]
+        public async Task HomeEndsMonitoringWhenADriveFailsMidPassAndStillDisconnects()
+        {
+            var block = Enumerable.Range(0, 0x1D).Select(r => ((ushort)r, (ushort)0));
+            var drive = new TestDrive().Slave(0x14, block.Concat(new (ushort, ushort)[] { (0x0197, 12), (0x0198, 345), (0x01F4, 800) }).ToArray());
+            var home = await ConnectedHome(drive);
+
+            // the drive goes silent: the next refresh of Zonch's buffered registers fails and throws
+            int StatusReads() => drive.Requests.Count(r => r[2] == 0 && r[3] == 0x0E);
+            var reads = StatusReads();
+            drive.Bus.Drives.Clear();
+            await TestApp.Until(() => StatusReads() > reads);
+            var disconnect = ((IMvxAsyncCommand)home.ConnectCommand).ExecuteAsync();
+            Assert.Same(disconnect, await Task.WhenAny(disconnect, Task.Delay(30000)));
+            Assert.False(home.IsConnected);
+        }
+
+        [Fact]
+        public async Task MotorInfoShowsThePickedPhotoOnEveryLoad()
+        {
+            Xamarin.Forms.Headless.HeadlessPlatform.Init();
+            TestApp.Start();
+            var photo = Path.Combine(Directory.CreateTempSubdirectory().FullName, "plate.jpg");
+            File.WriteAllBytes(photo, new byte[] { 1, 2, 3 });
+            Xamarin.Essentials.FilePicker.Host = what => Task.FromResult(photo);
+            var motor = await TestApp.Show<MotoInfoViewModel>();
+            await ((IMvxAsyncCommand)motor.PickPhotoCommand).ExecuteAsync();
+
+            for (int load = 0; load < 2; load++)
+            {
+                using var shown = await ((Xamarin.Forms.StreamImageSource)motor.PickedPhoto).Stream(System.Threading.CancellationToken.None);
+                var bytes = new MemoryStream();
+                await shown.CopyToAsync(bytes);
+                Assert.Equal(new byte[] { 1, 2, 3 }, bytes.ToArray());
+            }
         }
 
         [Fact]
@@ -119,7 +162,7 @@ namespace MivoVik.Tests
         public async Task PaymentTotalsFollowTheQuantities()
         {
             TestApp.Start();
-            var parts = new List<ServicePart> { new ServicePart { Price = 100, Quantity = 1 }, new ServicePart { Price = 50, Quantity = 2 } };
+            var parts = new List<ServicePart> { new ServicePart { Price = 100, Quantity = 1 }, new ServicePart { Quantity = 2, Price = 50 } };
             var payment = await TestApp.Show<PaymentViewModel, PaymentPageParameter>(new PaymentPageParameter { Data = parts, SerialNumber = 1 });
             Assert.Equal(200m, payment.SubTotal);
             Assert.Equal(217m, payment.Total);
@@ -174,6 +217,7 @@ namespace MivoVik.Tests
             Assert.Equal(-1, new HourConverter().ConvertBack("?", typeof(int), null, CultureInfo.InvariantCulture));
             Assert.Equal("Service over due", Convert(new ServiceHourConverter(), -1));
             Assert.Equal("?", Convert(new PercentageConverter(), float.MinValue));
+            Assert.Equal(0.5f, new PercentageConverter().ConvertBack(Convert(new PercentageConverter(), 0.5f), typeof(float), null, CultureInfo.InvariantCulture));
             Assert.Equal("PSI", Convert(new PressureUnitStringConverter(), PressureUnit.PoundsPerSquareInch));
             Assert.Equal("℉", Convert(new TemperatureUnitStringConverter(), TemperatureUnit.Fahrenheit));
             Assert.Equal(MvxVisibility.Collapsed, new ErrorViewVisibilityConverter().Convert(0, typeof(object), null, CultureInfo.InvariantCulture));

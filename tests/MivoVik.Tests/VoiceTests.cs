@@ -95,8 +95,11 @@ namespace MivoVik.Tests
         [Fact]
         public async Task TheCallScreenRegistersDialsMutesSwitchesToTheSpeakerAndHangsUp()
         {
-            // unregistered, so the screen registers first and dials with the token that stored
+            // unregistered, so the screen registers first and dials with the token that stored;
+            // a screen whose registration failed does not dial when a later one succeeds
             await Setup("");
+            var failed = await CallScreen();
+            await TestApp.Until(() => failed.StatusText == Failed);
             token = "token-2";
             var backend = new TaskCompletionSource();
             answering = backend.Task;
@@ -117,6 +120,7 @@ namespace MivoVik.Tests
             call.CancelCallCommand.Execute(null);
             await TestApp.Until(() => !TestApp.Presenter.Shown.Contains(call));
             Assert.Contains("Disconnected", statuses);
+            Assert.Equal(Failed, failed.StatusText);
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace MivoVik.Core.Converters
                 return -1;
             }
 
-            return float.Parse(value.Replace(culture.NumberFormat.PercentSymbol, string.Empty));
+            return float.Parse(value.Replace(culture.NumberFormat.PercentSymbol, string.Empty)) / 100;
         }
     }
 }

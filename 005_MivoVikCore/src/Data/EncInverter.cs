@@ -88,14 +88,14 @@ namespace MivoVik.Core.Data
             // Passes only when the model register, zero-padded to five digits, starts with "652"
             // and the sub register with "002" or "004", or the model starts with "655" and the sub
             // with "004". Example: 65204 gives "652". A failed version read leaves both at 0, so
-            // "000" never matches.
+            // "000" never matches. Each of the three needs the echo write to have succeeded.
             if (response.Error == ModbusResponse.ErrorCode.NoError &&
-                (productModel.ToString("D5").Substring(0, 3).Equals("652")
+                ((productModel.ToString("D5").Substring(0, 3).Equals("652")
                  && productModelSub.ToString("D5").Substring(0, 3).Equals("002"))
                     || (productModel.ToString("D5").Substring(0, 3).Equals("652")
                         && productModelSub.ToString("D5").Substring(0, 3).Equals("004"))
                     || (productModel.ToString("D5").Substring(0, 3).Equals("655") &&
-                        productModelSub.ToString("D5").Substring(0, 3).Equals("004")))
+                        productModelSub.ToString("D5").Substring(0, 3).Equals("004"))))
             {
                 return true;
             }

@@ -194,8 +194,9 @@ namespace MivoVik.Core.Data
         /// <summary>
         /// Converts value to a single-register write and queues it; the write happens on the next
         /// ExecuteCommandRequest pass. Only "PresureSet" with a float is scaled, e.g. 7.5 with
-        /// PressureDevident 10 gives 75. Other types leave val at 0. An unknown registerName throws
-        /// KeyNotFoundException from AddressMap before anything is queued.
+        /// PressureDevident 10 gives 75. Other values are converted unscaled, and one that does not
+        /// convert throws, as does an unknown registerName from AddressMap, before anything is
+        /// queued.
         /// </summary>
         public void UpdateSpecial<T>(string registerName, T value, Action<ModbusResponse> updated)
         {
@@ -213,6 +214,10 @@ namespace MivoVik.Core.Data
             else if (typeof(T) == typeof(UInt16))
             {
                 val = Convert.ToUInt16(value as UInt16?);
+            }
+            else
+            {
+                val = Convert.ToUInt16(value);
             }
 
             InverterCommandRequest request = new InverterCommandRequest
@@ -307,8 +312,9 @@ namespace MivoVik.Core.Data
             DateTime end = DateTime.Now;
             while (CommandRequests.Count > 0)
             {
-                // Unlike InsertCommandRequest, this reads and removes without taking the lock.
-                InverterCommandRequest request = CommandRequests[0];
+                // Reads and removes under the same lock as InsertCommandRequest.
+                InverterCommandRequest request;
+                lock (CommandRequests) request = CommandRequests[0];
                 try
                 {
                     switch (request.FunctionCode)
@@ -337,7 +343,7 @@ namespace MivoVik.Core.Data
                     LogManager.GetCurrentClassLogger().Error<Exception>(ex);
                 }
 
-                CommandRequests.Remove(request);
+                lock (CommandRequests) CommandRequests.Remove(request);
             }
         }
 

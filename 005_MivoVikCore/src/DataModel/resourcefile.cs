@@ -89,8 +89,8 @@ namespace MivoVik.Core.DataModel
                 return true;
             }
 
-            var fileStream = File.OpenRead(path);
-            var md5 = MD5.Create().ComputeHash(fileStream);
+            using var fileStream = File.OpenRead(path);
+            var md5 = MD5.HashData(fileStream);
             fileStream.Close();
             return BitConverter.ToString(md5).Replace("-",string.Empty).Equals(resource.Md5, StringComparison.OrdinalIgnoreCase);
         }

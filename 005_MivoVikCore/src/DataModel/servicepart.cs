@@ -44,7 +44,16 @@ namespace MivoVik.Core.DataModel
         [JsonIgnore]
         private float price;
         [JsonProperty(PropertyName = "price")]
-        public float Price { get => price; set => SetProperty(ref price, value); }
+        public float Price
+        {
+            get => price;
+            set
+            {
+                SetProperty(ref price, value);
+
+                TotalPrice = Quantity * value;
+            }
+        }
 
         [JsonIgnore]
         private int hours;

@@ -32,8 +32,8 @@ namespace MivoVik.Core.Services
             }
 
             NLog.LogManager.GetCurrentClassLogger().Debug("Checking MD5");
-            var hashStream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            var bytes = MD5.Create().ComputeHash(hashStream);
+            using var hashStream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            var bytes = MD5.HashData(hashStream);
             hashStream.Close();
             // The result is uppercase hex with no separators, for example bytes 0A FF give "0AFF".
             return BitConverter.ToString(bytes).Replace("-", "");
@@ -41,9 +41,8 @@ namespace MivoVik.Core.Services
 
         public string GetRandomString(int length)
         {
-            // Seeding from the current millisecond gives only 1000 possible sequences, and two
-            // calls within the same millisecond produce the same string.
-            var randomizer = new Random(DateTime.Now.Millisecond);
+            // An unseeded Random takes a random seed of its own, so no two calls share a sequence.
+            var randomizer = new Random();
             var sb = new System.Text.StringBuilder();
             for (int i = 0; i < length; i++)
             {

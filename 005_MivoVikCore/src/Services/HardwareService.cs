@@ -188,11 +188,17 @@ namespace MivoVik.Core.Services
             var cancelToken = new CancellationTokenSource(TimeSpan.FromSeconds(5));
             var adapter = BluetoothLE.Current.Adapter;
 
-            // The handler is attached only while the scan runs; results add to earlier scans,
-            // because the list is never cleared.
+            // The handler is attached only while the scan runs, even one that throws; results add
+            // to earlier scans, because the list is never cleared.
             adapter.DeviceDiscovered += Adapter_DeviceDiscovered;
-            await adapter.StartScanningForDevicesAsync(new[] { ModbusBleDevice.UconnectGuidService, ModbusBleDevice.OemblueGuidService }, cancelToken.Token);
-            adapter.DeviceDiscovered -= Adapter_DeviceDiscovered;
+            try
+            {
+                await adapter.StartScanningForDevicesAsync(new[] { ModbusBleDevice.UconnectGuidService, ModbusBleDevice.OemblueGuidService }, cancelToken.Token);
+            }
+            finally
+            {
+                adapter.DeviceDiscovered -= Adapter_DeviceDiscovered;
+            }
             // Returns null, not an empty array, when no device was ever discovered;
             // PickDeviceAsync handles both.
             return discoveredBleDevices?.Select(d => {

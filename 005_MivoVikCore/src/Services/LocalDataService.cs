@@ -45,11 +45,11 @@ namespace MivoVik.Core.Services
             compressorDataDb.CreateTableAsync<CompressorMilestoneData>().Wait();
             compressorDataDb.CreateTableAsync<ContactInfo>().Wait();
 
-            // Started without being awaited; it can still be running when the first queries come
-            // in, and its errors are not seen by the caller.
-            UpgradeCompressorInfoForIntroducingModelField();
+            // Waited for like the tables, so no query sees a record without its model; it runs on
+            // the thread pool, so the wait does not block its own continuations.
+            Task.Run(UpgradeCompressorInfoForIntroducingModelField).Wait();
         }
-        private async void UpgradeCompressorInfoForIntroducingModelField()
+        private async Task UpgradeCompressorInfoForIntroducingModelField()
         {
             var infoesWithoutModelField = await compressorDataDb.Table<CompressorInfo>().Where(info => info.Model == null || info.Model=="").ToArrayAsync();
             foreach(var info in infoesWithoutModelField)
@@ -76,22 +76,24 @@ namespace MivoVik.Core.Services
         public async Task<string> GetSerialIdBySerialNumber(int serialNumber)
         {
             var compressorInfos = await compressorDataDb.Table<CompressorInfo>().Where(ci => ci.SerialNumber == serialNumber).FirstOrDefaultAsync();
-            // Throws when no record has this serial number, because the FirstOrDefault result is
-            // used without a null check.
-            return compressorInfos.SerialId; 
+            // Null when no record has this serial number.
+            return compressorInfos?.SerialId; 
         }
 
         public async Task PutSerialId(int serialNumber, string serialId)
         {
-            // Zero serial numbers and empty ids are ignored; a serial with no stored record throws
-            // below.
+            // Zero serial numbers and empty ids are ignored; a serial with no stored record only
+            // has its runtime records updated.
             if (serialNumber == 0 || string.IsNullOrEmpty(serialId))
             {
                 return;
             }
             var ci = await GetCompressorInfo(serialNumber);
-            ci.SerialId = serialId;
-            await compressorDataDb.UpdateAsync(ci);
+            if (ci != null)
+            {
+                ci.SerialId = serialId;
+                await compressorDataDb.UpdateAsync(ci);
+            }
             // The id is copied onto every runtime record of this serial so each stays in step with
             // its compressor record.
             var records = await compressorDataDb.Table<CompressorRuntimeData>().Where(crd => crd.SerialNumber == serialNumber).ToListAsync();
@@ -116,10 +118,10 @@ namespace MivoVik.Core.Services
             {
                 return;
             }
-            // Insert-or-replace means any serial id or inverter id already stored for this serial
-            // is lost.
+            // A stored record only gets the model, so its serial id and inverter id are kept.
             var ci = new CompressorInfo {Model = compressorModel, SerialNumber = serialNumber };
-            await compressorDataDb.InsertOrReplaceAsync(ci);
+            await compressorDataDb.InsertAsync(ci, "OR IGNORE");
+            await compressorDataDb.ExecuteAsync("UPDATE CompressorInfo SET Model = ? WHERE SerialNumber = ?", compressorModel, serialNumber);
             
         }
         public async Task<CompressorInfo> GetCompressorInfo(int serialNumber)
@@ -144,12 +146,16 @@ namespace MivoVik.Core.Services
 
         public async Task PutInverterId(int serialNumber, int inverterId)
         {
-            // A nonzero serial with no stored record throws when the null record is used.
+            // Zero and a serial with no stored record are skipped.
             if (serialNumber == 0)
             {
                 return;
             }
             var compInfo = await GetCompressorInfo(serialNumber);
+            if (compInfo == null)
+            {
+                return;
+            }
             compInfo.InverterId = inverterId;
             await compressorDataDb.UpdateAsync(compInfo);
         }
@@ -254,8 +260,6 @@ namespace MivoVik.Core.Services
         
         public async Task<ContactInfo> PutPhoneNumber(string phoneNumber)
         {
-            // Throws if any listed serial number has no record, since GetSerialIdBySerialNumber
-            // does not handle a missing one.
             var serialIds = await Task.WhenAll((await GetAllSerialNumbers()).Select(async s => await GetSerialIdBySerialNumber(s)));
 
             var contactInfo = new ContactInfo {SerialIds = string.Join(",", serialIds), PhoneNumber = phoneNumber };

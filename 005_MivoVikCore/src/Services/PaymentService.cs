@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Net;
 using System.Threading.Tasks;
 using MivoVik.Core.DataModel;
 
@@ -18,11 +20,10 @@ namespace MivoVik.Core.Services
         public async Task<AddQuoteResponse> AddQuote(int serialNumber, string poNumber, string servicePart, string email, string shipto, string billto)
         {
             string url = string.Format("{0}&serialnum={1}&ponum={2}&servicepart={3}",
-                                       AppConstants.ServicePaths.AddQuote, serialNumber, poNumber, servicePart);
+                                       AppConstants.ServicePaths.AddQuote, serialNumber, WebUtility.UrlEncode(poNumber), servicePart);
 
-            // These three values are appended without URL encoding, so an ampersand or space in
-            // any of them changes the query.
-            url = url + "&email=" + email + "&shipto=" + shipto + "&billto=" + billto;
+            // The typed values are URL-encoded, so an ampersand or space in them stays in its value.
+            url = url + "&email=" + WebUtility.UrlEncode(email) + "&shipto=" + WebUtility.UrlEncode(shipto) + "&billto=" + WebUtility.UrlEncode(billto);
 
             return await ProxyService.PostAsync<AddQuoteResponse>(url);
         }
@@ -31,9 +32,9 @@ namespace MivoVik.Core.Services
         {
             string url = string.Format("{0}&id={1}&customer={2}", AppConstants.ServicePaths.GetSalesTax, id, isCustomer);
             var result = await ProxyService.PostAsync<string>(url);
-            // The reply body is parsed as a bare decimal with the device culture; an empty or null
-            // reply, which PostAsync returns on any failure, throws here.
-            return new TaxResponse { Tax = decimal.Parse(result) };
+            // The reply body is a bare decimal with a dot; an empty or null reply, which PostAsync
+            // returns on any failure, gives null.
+            return decimal.TryParse(result, NumberStyles.Number, CultureInfo.InvariantCulture, out var tax) ? new TaxResponse { Tax = tax } : null;
         }
 
         public async Task<TransportationDataResponse> GetTransportationData(int serialNumber)

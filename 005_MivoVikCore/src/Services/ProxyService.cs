@@ -16,7 +16,7 @@ namespace MivoVik.Core.Services
         {
             try
             {
-                var pingSender = new Ping();
+                using var pingSender = new Ping();
                 // Up to ten pings; the first success ends the loop, and ten failures return false.
                 for (int i = 0; i < 10; i++)
                 {

@@ -114,7 +114,7 @@ namespace MivoVik.Core.Services
             // Zero means no serial number, and the parameter is then sent empty so the server can
             // assign one from the invoice.
             string serial = serialNumber == 0 ? null : serialNumber + "";
-            var url = AppConstants.ServicePaths.GetOrAssignSerial + "&serialnum=" + serial + "&invoice=" + invoiceNumber;
+            var url = AppConstants.ServicePaths.GetOrAssignSerial + "&serialnum=" + serial + "&invoice=" + System.Net.WebUtility.UrlEncode(invoiceNumber);
 
             return await ProxyService.PostAsync<GetOrAssignSerialResponse>(url);
         }

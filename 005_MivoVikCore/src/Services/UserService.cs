@@ -75,8 +75,9 @@ namespace MivoVik.Core.Services
                     {
                         var copied = uploadArchive.CreateEntry(f.Name);
                         using (var dest = copied.Open())
+                        using (var attachment = await mediaServies.OpenReadAsync(f.FileResult))
                         {
-                            await (await mediaServies.OpenReadAsync(f.FileResult)).CopyToAsync(dest);
+                            await attachment.CopyToAsync(dest);
                         }
                     }
                 }

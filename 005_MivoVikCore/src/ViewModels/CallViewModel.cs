@@ -73,8 +73,8 @@ namespace MivoVik.Core.ViewModels
 
             if (!App.IsTwilioRegistered)
             {
-                // Both handlers unsubscribe themselves when they run, so a later Initialize on a
-                // new instance does not dial twice through an old one.
+                // Whichever handler runs first unsubscribes both, so a later Initialize on a new
+                // instance does not dial twice through an old one.
                 Voice.RegisterSucceeded += Voice_RegisterSucceeded;
                 Voice.RegisterFailed += Voice_RegisterFailed;
                 App.SetupTwilio();
@@ -213,6 +213,7 @@ namespace MivoVik.Core.ViewModels
         private void Voice_RegisterFailed(object sender, RegisterFailureEventArgs e)
         {
             Voice.RegisterFailed -= Voice_RegisterFailed;
+            Voice.RegisterSucceeded -= Voice_RegisterSucceeded;
             StatusText = "Failed to make a call. Please try again later.";
             Logger.Error(e.RegistrationException);
             Terminate();
@@ -236,6 +237,7 @@ namespace MivoVik.Core.ViewModels
         private void Voice_RegisterSucceeded(object sender, RegisterSucceedEventArgs e)
         {
             Voice.RegisterSucceeded -= Voice_RegisterSucceeded;
+            Voice.RegisterFailed -= Voice_RegisterFailed;
             StartDialDalriRia(e.AccessToken);
         }
 

@@ -197,7 +197,8 @@ namespace MivoVik.Core.ViewModels
                 return;
             }
 
-            var image = SixLabors.ImageSharp.Image.Load(await mediaService.OpenReadAsync(photo));
+            using var stream = await mediaService.OpenReadAsync(photo);
+            using var image = SixLabors.ImageSharp.Image.Load(stream);
 
             using (var ms = new MemoryStream())
             {

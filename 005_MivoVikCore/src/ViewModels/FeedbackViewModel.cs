@@ -150,9 +150,18 @@ namespace MivoVik.Core.ViewModels
                         Logger.Error(ex);
                     }
 
-                    // If this throws, HideLoading is never reached and the loading dialog stays
-                    // open.
-                    await UserService.SubmitFeedback(AppConstants.FeedbackReminderEmail, FeedbackSubject + $" Serial: ({serialNumbers})", content, "APP", AttachmentFiles.ToArray());
+                    // A failed submit hides the loading dialog, shows why and keeps the screen open.
+                    try
+                    {
+                        await UserService.SubmitFeedback(AppConstants.FeedbackReminderEmail, FeedbackSubject + $" Serial: ({serialNumbers})", content, "APP", AttachmentFiles.ToArray());
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error(ex);
+                        UserDialogs.HideLoading();
+                        UserDialogs.Toast(ex.Message, TimeSpan.FromSeconds(5));
+                        return;
+                    }
                     UserDialogs.HideLoading();
                     UserDialogs.Toast(StrDone, TimeSpan.FromSeconds(2));
                     if (CloseCommand.CanExecute())

@@ -462,7 +462,7 @@ namespace MivoVik.Core.ViewModels
 
         /// <summary>
         /// Never ends: checks every 3 seconds whether the service host can be reached and shows or
-        /// clears the alert. The constructor starts it without awaiting.
+        /// clears its own alert; other alerts stay. The constructor starts it without awaiting.
         /// </summary>
         private async Task CheckInternet()
         {
@@ -473,7 +473,7 @@ namespace MivoVik.Core.ViewModels
                     var reachability = Mvx.IoCProvider.Resolve<MvvmCross.Plugin.Network.Reachability.IMvxReachability>();
                     if (!reachability.IsHostReachable(new Uri(AppConstants.ServicePaths.WebHost).Host))
                         ShowAlert("E1000: Service Unreachable", "Failed to communicate with SmartCom server. Please check your Internet connection and try again later.");
-                    else
+                    else if (AlertData?.Title == "E1000: Service Unreachable")
                         HideAlert();
                 }
                 catch (Exception exc)
@@ -706,11 +706,13 @@ namespace MivoVik.Core.ViewModels
                 {
                     NLog.LogManager.GetCurrentClassLogger().Info("Connecting to IO Device");
                     // The handler calls DisconnectAsync without awaiting it, so any fault from the
-                    // disconnect is not seen here.
+                    // disconnect is not seen here. Before the connection is up there is nothing to
+                    // disconnect: the connect itself fails.
                     ioDevice.ConnectionAborted += (sender, e) =>
                     {
                         NLog.LogManager.GetCurrentClassLogger().Info("Connection Aborted");
-                        DisconnectAsync();
+                        if (IsConnected)
+                            DisconnectAsync();
                     };
                     NLog.LogManager.GetCurrentClassLogger().Info("Resolving Inverter");
                     Inverter = await Mvx.IoCProvider.Resolve<IInverterProviderService>().ResolveInverterAsync(ioDevice);
@@ -1008,7 +1010,7 @@ namespace MivoVik.Core.ViewModels
                 AppVersion = AppVersion,
                 CompressorHour = IsConnected ? UpTime : -1,
                 SerialNumber = serialToDiag,
-                DcVoltage = Inverter != null ? DcVoltage : -1,
+                DcVoltage = IsConnected ? DcVoltage : -1,
                 Amps = IsConnected ? Amps : -1,
                 Pressure = IsConnected ? Pressure : -1,
                 PressureSet = IsConnected ? PressureSet : -1,
@@ -1080,8 +1082,8 @@ namespace MivoVik.Core.ViewModels
         }
 
         /// <summary>
-        /// Writes each factory register value, removing it only after a successful write. A
-        /// register that keeps failing is retried without limit, and the dialog stays open.
+        /// Writes each factory register value once; a failed write is dropped and not counted, so
+        /// the loop ends and the dialog closes.
         /// </summary>
         private async void PerformInitialization()
         {
@@ -1106,10 +1108,10 @@ namespace MivoVik.Core.ViewModels
                         FunctionCode = ModbusFunctionCode.WriteSingleRegister
                     };
                     var response = await Inverter.WriteRegisterAsync(command.Address, command.Value);
+                    initData.Values.Remove(factory);
 
                     if (response.Error == ModbusResponse.ErrorCode.NoError)
                     {
-                        initData.Values.Remove(factory);
                         executed++;
                         dialog.Title = $"{StrPerformingInit}\n{executed}/{total}";
                         // E.g. 3 of 8 written gives 37 percent, since the cast cuts off the
@@ -1251,6 +1253,13 @@ namespace MivoVik.Core.ViewModels
                 }
                 catch (CompressorPowerOffException)
                 {
+                    await StopMonitorInverterAccidently();
+                }
+                catch (Exception exception)
+                {
+                    // Any other failure ends monitoring the same way, so the loop still reaches
+                    // MonitorStopped below.
+                    Logger.Error(exception);
                     await StopMonitorInverterAccidently();
                 }
             }

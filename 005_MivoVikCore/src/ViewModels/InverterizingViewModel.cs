@@ -238,7 +238,8 @@ namespace MivoVik.Core.ViewModels
         }
 
         /// <summary>
-        /// Checks addresses 1 and 30 in turn; a later address may set valid but never clears it.
+        /// Checks addresses 1 and 30 in turn; a later address may set valid but never clears it. The
+        /// outcome goes to IsInverterValid, and a failure leaves it false.
         /// </summary>
         async Task VerifyInverter()
         {
@@ -282,14 +283,18 @@ namespace MivoVik.Core.ViewModels
                     }
                 }
 
-                // The link is released only on the success path; if an exception is thrown, the
-                // catch block only logs it.
-                await hardwareService.DisposeActiveConnection();
+                IsInverterValid = valid;
             }
             catch (Exception e)
             {
 
                 Logger.Error(e);
+                IsInverterValid = false;
+            }
+            finally
+            {
+                // The link is released whether or not the check threw.
+                await hardwareService.DisposeActiveConnection();
             }
         }
 
@@ -308,10 +313,10 @@ namespace MivoVik.Core.ViewModels
             {
                 return;
             }
-            var stream = await mediaService.OpenReadAsync(photoFile);
+            using var stream = await mediaService.OpenReadAsync(photoFile);
 
             // Re-encoding through ImageSharp turns any format it can load into JPEG.
-            var image = SixLabors.ImageSharp.Image.Load(stream);
+            using var image = SixLabors.ImageSharp.Image.Load(stream);
 
             using (MemoryStream ms = new())
             {

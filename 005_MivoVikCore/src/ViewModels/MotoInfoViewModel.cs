@@ -79,16 +79,16 @@ namespace MivoVik.Core.ViewModels
            
             if (result != null)
             {
-                var stream = await mediaService.OpenReadAsync(result);
+                using var stream = await mediaService.OpenReadAsync(result);
 
                 // The photo is copied into memory because the source stream may not outlive this
                 // method.
                 var ms = new System.IO.MemoryStream();
                 await stream.CopyToAsync(ms);
                 ms.Position = 0;
-                // The factory returns the same MemoryStream each time, so a second load starts at
-                // the end left by the first read.
-                PickedPhoto = ImageSource.FromStream(() => ms);
+                // The factory opens a new stream over the copied bytes on every call, so the photo
+                // can be loaded more than once.
+                PickedPhoto = ImageSource.FromStream(() => new System.IO.MemoryStream(ms.ToArray()));
             }
         }
 

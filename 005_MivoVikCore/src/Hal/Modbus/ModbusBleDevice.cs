@@ -36,6 +36,8 @@ namespace MivoVik.Core.Hal.Modbus
 
         private bool isConnected;
         private List<byte> readBuffer;
+        // Notifications fill readBuffer on the BLE callback thread while the Modbus reader empties it.
+        private readonly object readBufferLock = new object();
         private Device device;
         private Service service;
         private Characteristic characteristicRead;
@@ -137,12 +139,15 @@ namespace MivoVik.Core.Hal.Modbus
                 // because DisconnectAsync sets it to null.
                 characteristicRead.ValueUpdated += (s, e) =>
                 {
-                    if (readBuffer == null)
+                    lock (readBufferLock)
                     {
-                        LogManager.GetCurrentClassLogger().Info("Read buffer is null");
-                        readBuffer = new List<byte>();
+                        if (readBuffer == null)
+                        {
+                            LogManager.GetCurrentClassLogger().Info("Read buffer is null");
+                            readBuffer = new List<byte>();
+                        }
+                        readBuffer.AddRange(e.Characteristic.Value);
                     }
-                    readBuffer.AddRange(e.Characteristic.Value);
                     LogManager.GetCurrentClassLogger().Debug("Read buffer updated: " + BitConverter.ToString(readBuffer.ToArray()));
                 };
                 LogManager.GetCurrentClassLogger().Info("Started listening to {0}", UconnectGuidRead);
@@ -213,25 +218,34 @@ namespace MivoVik.Core.Hal.Modbus
         public override byte ReadByte()
         {
             // Throws when the buffer is empty; callers must check AvaliableBytes first.
-            var result = readBuffer[0];
-            readBuffer.RemoveAt(0);
-            return result;
+            lock (readBufferLock)
+            {
+                var result = readBuffer[0];
+                readBuffer.RemoveAt(0);
+                return result;
+            }
         }
 
         public override async Task<byte> ReadByteAsync()
         {
-            var result = readBuffer[0];
-            readBuffer.RemoveAt(0);
-            return result;
+            lock (readBufferLock)
+            {
+                var result = readBuffer[0];
+                readBuffer.RemoveAt(0);
+                return result;
+            }
         }
 
         public override async Task<byte[]> ReadBytesAsync(int count)
         {
             // RemoveRange throws if count exceeds the buffered bytes, even though Take would
             // return fewer.
-            var result = readBuffer.Take(count).ToArray();
-            readBuffer.RemoveRange(0, count);
-            return result;
+            lock (readBufferLock)
+            {
+                var result = readBuffer.Take(count).ToArray();
+                readBuffer.RemoveRange(0, count);
+                return result;
+            }
         }
 
         public override async Task WriteByteAsync(byte b)
@@ -248,12 +262,11 @@ namespace MivoVik.Core.Hal.Modbus
         }
 
         /// <summary>
-        /// async void: exceptions from the write cannot be caught by the caller and completion is
-        /// not awaited.
+        /// Waits for the write, so bytes go out in order and a failed write throws to the caller.
         /// </summary>
-        public override async void WriteByte(byte b)
+        public override void WriteByte(byte b)
         {
-              await WriteByteAsync(b);
+              WriteByteAsync(b).Wait();
         }
 
         /// <summary>

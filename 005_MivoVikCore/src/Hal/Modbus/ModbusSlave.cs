@@ -150,8 +150,8 @@ namespace MivoVik.Core.Hal.Modbus
                             byte dataLength = IODevice.ReadByte();
                             var crc = IODevice.ReadBytes(2);
                             // A length of 1 to 4 is first tried as a complete five-byte frame;
-                            // only a passing CRC returns it, otherwise parsing continues with the
-                            // longer forms.
+                            // only a passing CRC returns it, otherwise the error is cleared and
+                            // parsing continues with the longer forms.
                             if (dataLength >= 1 && dataLength <= 4)
                             {
                                 result.Data = header.Concat(new byte[] { dataLength }).Concat(crc).ToArray();
@@ -160,6 +160,7 @@ namespace MivoVik.Core.Hal.Modbus
                                 {
                                     return result;
                                 }
+                                result.Error = ModbusResponse.ErrorCode.NoError;
                             }
                             if (3 == functionCode)
                             {
@@ -313,9 +314,10 @@ namespace MivoVik.Core.Hal.Modbus
                                 rawBuffer.AddRange(crc);
                                 // The exception code is cast straight onto ErrorCode, so its
                                 // values must line up with that enum. A failing CRC then
-                                // overwrites it with ChecksumError.
+                                // overwrites it with ChecksumError. The CRC covers the last five
+                                // bytes read, the reply itself, not bytes dropped before it.
                                 result.Error = (ModbusResponse.ErrorCode)dataLength;
-                                result.Data = rawBuffer.ToArray();
+                                result.Data = rawBuffer.Skip(rawBuffer.Count - 5).ToArray();
                                 return VarifyResult(result);
                             }
                         }
