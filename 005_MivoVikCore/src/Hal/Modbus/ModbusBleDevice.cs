@@ -228,12 +228,7 @@ namespace MivoVik.Core.Hal.Modbus
 
         public override async Task<byte> ReadByteAsync()
         {
-            lock (readBufferLock)
-            {
-                var result = readBuffer[0];
-                readBuffer.RemoveAt(0);
-                return result;
-            }
+            return ReadByte();
         }
 
         public override async Task<byte[]> ReadBytesAsync(int count)
