@@ -16,7 +16,7 @@ namespace Twilio.Voice.Xamarin
         public const int ExceptionUpgradeRequired = 31426;
         public int ErrorCode { get; }
         /// <summary>
-        /// Hides the base Message, with the same effect as in CallException.
+        /// Hides the base Message; unlike CallException, the base constructor is not given the text.
         /// </summary>
         public new string Message { get; }
         public string Explanation { get; }

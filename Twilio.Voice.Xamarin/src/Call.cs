@@ -197,9 +197,9 @@ namespace Twilio.Voice.Xamarin
             callListener.Disconnected += (sender, e) => Disconnected?.Invoke(this, new CallDisconnectedEventArgs
             {
                 Call = this,
-                CallException = e.Exception is Com.Twilio.Voice.VoiceException voiceException && e.Exception is Java.Lang.Throwable exception ? new CallException(
+                CallException = e.Exception is Com.Twilio.Voice.VoiceException voiceException ? new CallException(
                     voiceException.ErrorCode,
-                    exception.Message!,
+                    voiceException.Message!,
                     voiceException.Explanation!
                     ) : null,
             });
@@ -213,9 +213,9 @@ namespace Twilio.Voice.Xamarin
             callListener.Reconnecting += (sender, e) => Reconnecting?.Invoke(this, new CallReconnectingEventArgs
             {
                 Call = this,
-                Exception = e.Exception is Com.Twilio.Voice.VoiceException voiceException && e.Exception is Java.Lang.Throwable exception ? new CallException(
+                Exception = e.Exception is Com.Twilio.Voice.VoiceException voiceException ? new CallException(
                     voiceException.ErrorCode,
-                    exception.Message!,
+                    voiceException.Message!,
                     voiceException.Explanation!
                     ) : null,
             });
@@ -229,9 +229,9 @@ namespace Twilio.Voice.Xamarin
             callListener.ConnectFailure += (sender, e) => ConnectFailed?.Invoke(this, new CallConnectFailureEventArgs
             {
                 Call = this,
-                Exception = e.Exception is Com.Twilio.Voice.VoiceException voiceException && e.Exception is Java.Lang.Throwable exception ? new CallException(
+                Exception = e.Exception is Com.Twilio.Voice.VoiceException voiceException ? new CallException(
                     voiceException.ErrorCode,
-                    exception.Message!,
+                    voiceException.Message!,
                     voiceException.Explanation!
                     ) : null
             });

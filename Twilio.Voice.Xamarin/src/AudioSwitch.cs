@@ -108,12 +108,12 @@ namespace Twilio.Voice.Xamarin
         /// </summary>
         private IReadOnlyList<AudioDevice> GetAvailableAudioDevices()
         {
-            var authors = new List<AudioDevice>();
+            var devices = new List<AudioDevice>();
             foreach (var device in _nativeSwitch.AvailableAudioDevices)
             {
-                authors.Add(device.ToCommon());
+                devices.Add(device.ToCommon());
             }
-            return authors;
+            return devices;
         }
 
         #endregion private methods
