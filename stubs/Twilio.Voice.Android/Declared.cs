@@ -1,4 +1,4 @@
-// Stands in for the voice SDK classes that 004's interfaces name and nothing here calls: declared only.
+// Stands in for the voice SDK classes that the binding's interfaces name and nothing here calls: declared only.
 namespace Com.Twilio.Voice
 {
     public class AudioFormat : Java.Lang.Object { }
@@ -12,7 +12,7 @@ namespace Com.Twilio.Voice
     public class StatsReport : Java.Lang.Object { }
 }
 
-namespace Bralatia.Webrtc
+namespace Tvo.Webrtc
 {
     public class Logging : Java.Lang.Object
     {
