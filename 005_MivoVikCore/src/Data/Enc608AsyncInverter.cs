@@ -16,7 +16,7 @@ namespace MivoVik.Core.Data
             // Writes 0xD12 to register 0x1B00; the write reply echoes the value, which is compared
             // to confirm it was accepted.
             var response = await WriteRegisterAsync(0x1B00, 0xD12);
-            if (response != null && response.Error == 0)
+            if (response != null && response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 if (response.Data?.Length >= 6)
                 {
@@ -29,8 +29,8 @@ namespace MivoVik.Core.Data
         public override async Task<int> ReadSerialNumber()
         {
             int serialNumber = -1;
-            var response = await ReadHoldingRegistersAsync(0x1211, (ushort)3);
-            if (response.Error == 0)
+            var response = await ReadHoldingRegistersAsync(0x1211, 3);
+            if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 // Combines two registers, e.g. 12 and 345 give 12345; the second register is
                 // expected to stay below 1000. Returns -1 if the read fails.

@@ -9,7 +9,7 @@ namespace MivoVik.Core.Data
     public class Enc608Inverter : Inverter
     {
         private int compressorVoltRange;
-        private int pressureDevident = 1;
+        private int pressureDivisor = 1;
         private int pressureGageRange;
         private PressureUnit pressureUnit;
         private float ratedPower;
@@ -55,7 +55,7 @@ namespace MivoVik.Core.Data
 
         public override float TemperatureMin => 40.0f;
 
-        protected override int PressureDevident => pressureDevident;
+        protected override int PressureDivisor => pressureDivisor;
 
         public override async Task<bool> Setup()
         {
@@ -124,7 +124,7 @@ namespace MivoVik.Core.Data
                 // The divisor depends on the gauge range: below 700 it is 10, otherwise 100. Until
                 // this read succeeds it stays 1, so pressures read before this run are unscaled.
                 // Example: raw 65 with range 600 gives 6.5.
-                pressureDevident = pressureGageRange < 700 ? 10 : 100;
+                pressureDivisor = pressureGageRange < 700 ? 10 : 100;
             }
         }
 
@@ -263,7 +263,7 @@ namespace MivoVik.Core.Data
             if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 // Scaled by the divisor that InitialseMonitor sets.
-                pressure = response.ValueAt<float>(0) / pressureDevident;
+                pressure = response.ValueAt<float>(0) / pressureDivisor;
             }
             return pressure;
         }
@@ -275,7 +275,7 @@ namespace MivoVik.Core.Data
             if (response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 pset = response.ValueAt<float>(0);
-                pset /= pressureDevident;
+                pset /= pressureDivisor;
             }
             return pset;
         }
@@ -386,7 +386,7 @@ namespace MivoVik.Core.Data
             // Scaled by the same divisor as ReadPressureSet. Convert.ToUInt16 rounds to the nearest
             // integer, with halves going to even. It throws OverflowException for values below 0 or
             // above 65535 after scaling.
-            await WriteRegisterAsync(0x41D, System.Convert.ToUInt16(pset * pressureDevident));
+            await WriteRegisterAsync(0x41D, System.Convert.ToUInt16(pset * pressureDivisor));
         }
 
         private async Task StopCompressorImpl()

@@ -159,7 +159,7 @@ namespace MivoVik.Core.Data
 
         protected bool StopTriggered { get; set; }
 
-        protected abstract int PressureDevident { get; }
+        protected abstract int PressureDivisor { get; }
 
         /// <summary>
         /// Deduplication uses Contains with reference equality on the class, so two separate
@@ -194,7 +194,7 @@ namespace MivoVik.Core.Data
         /// <summary>
         /// Converts value to a single-register write and queues it; the write happens on the next
         /// ExecuteCommandRequest pass. Only "PresureSet" with a float is scaled, e.g. 7.5 with
-        /// PressureDevident 10 gives 75. Other values are converted unscaled, and one that does not
+        /// PressureDivisor 10 gives 75. Other values are converted unscaled, and one that does not
         /// convert throws, as does an unknown registerName from AddressMap, before anything is
         /// queued.
         /// </summary>
@@ -205,7 +205,7 @@ namespace MivoVik.Core.Data
             {
                 // Convert.ToUInt16 rounds to the nearest value and throws OverflowException
                 // outside 0-65535, for example on a negative pressure.
-                val = Convert.ToUInt16((value as float?).Value * PressureDevident);
+                val = Convert.ToUInt16((value as float?).Value * PressureDivisor);
             }
             else if (typeof(T) == typeof(Int32))
             {

@@ -43,7 +43,7 @@ namespace MivoVik.Core.Data
 
         public override float TemperatureMin => 40.0f;
 
-        protected override int PressureDevident => 1;
+        protected override int PressureDivisor => 1;
 
         public override Task<bool> Finalize()
         {

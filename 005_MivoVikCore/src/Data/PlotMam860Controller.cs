@@ -1,8 +1,8 @@
 namespace MivoVik.Core.Data
 {
     /// <summary>
-    /// Registered with the inverter types, but its register protocol is not part of this code, so
-    /// it does not implement IInverter and the provider service passes over it.
+    /// Registered with the inverter types, but it does not implement IInverter, so the provider
+    /// service passes over it.
     /// </summary>
     public class PlotMam860Controller
     {

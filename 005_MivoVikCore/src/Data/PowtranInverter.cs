@@ -47,7 +47,7 @@ namespace MivoVik.Core.Data
         /// <summary>
         /// Pressure registers hold tenths of a bar-scale unit here, so 75 read back gives 7.5.
         /// </summary>
-        protected override int PressureDevident => 10;
+        protected override int PressureDivisor => 10;
 
         /// <summary>
         /// Must run before ReadCurrentLoad, which divides by ratedFreq; if the frequency read
@@ -227,7 +227,7 @@ namespace MivoVik.Core.Data
             if(response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 pset = response.ValueAt<float>(0);
-                pset /= PressureDevident;
+                pset /= PressureDivisor;
             }
             return pset;
         }

@@ -41,14 +41,14 @@ namespace MivoVik.Core.Data
             if(response.Error == ModbusResponse.ErrorCode.NoError)
             {
                 pset = response.ValueAt<float>(0);
-                pset /= PressureDevident;
+                pset /= PressureDivisor;
             }
             return pset;
         }
 
         public override async Task WritePressureSet(float pset)
         {
-            // Scaled by 10 to match PressureDevident, so 7.5 is written as 75.
+            // Scaled by 10 to match PressureDivisor, so 7.5 is written as 75.
             await WriteRegisterAsync(0xA118, Convert.ToUInt16(pset * 10));
         }
     }

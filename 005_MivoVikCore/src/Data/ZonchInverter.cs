@@ -45,7 +45,7 @@ namespace MivoVik.Core.Data
         /// </summary>
         public override int VoltageRange => 0;
 
-        protected override int PressureDevident => 1;
+        protected override int PressureDivisor => 1;
 
         #endregion
 
@@ -128,7 +128,7 @@ namespace MivoVik.Core.Data
                 pset = response.ValueAt<float>(0);
                 // The setpoint register holds hundredths, matching the * 100 scaling in
                 // WritePressureSet.
-                pset /= (float)100;
+                pset /= 100;
             }
             return pset;
         }
@@ -176,7 +176,7 @@ namespace MivoVik.Core.Data
         public override async Task WritePressureSet(float pset)
         {
             // Convert.ToUInt16 throws for pset below 0 or above 655.35 after scaling by 100.
-            var response = await WriteRegisterAsync(0x01F4, Convert.ToUInt16(pset * (float)100));
+            var response = await WriteRegisterAsync(0x01F4, Convert.ToUInt16(pset * 100));
             if(response.Error != ModbusResponse.ErrorCode.NoError)
             {
                 LogManager.GetCurrentClassLogger().Error(response.Error);

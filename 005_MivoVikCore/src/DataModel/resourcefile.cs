@@ -108,7 +108,7 @@ namespace MivoVik.Core.DataModel
                     {
                         Status = d.Status;
 
-                        switch (((IDownloadFile)sender).Status)
+                        switch (d.Status)
                         {
                             case DownloadFileStatus.COMPLETED:
                                 DownloadCompleted?.Invoke(this, EventArgs.Empty);

@@ -55,13 +55,12 @@ namespace MivoVik.Core.Services
             {
                 // This filter must stay the exact opposite of the non-executed one, so every row
                 // falls into one of the two sets.
-                var res = await _database.Table<CompressorRemoteCommand>().Where(
+                return await _database.Table<CompressorRemoteCommand>().Where(
                     cmd =>
                         !(string.IsNullOrEmpty(cmd.ErrorReturned1)) ||
                         !(string.IsNullOrEmpty(cmd.Complete)) ||
                         !(string.IsNullOrEmpty(cmd.ErrorLog))
                 ).ToListAsync();
-                return res;
             }
             catch (Exception e)
             {
@@ -75,13 +74,12 @@ namespace MivoVik.Core.Services
         {
             try
             {
-                var res = await _database.Table<CompressorRemoteCommand>().Where(
+                return await _database.Table<CompressorRemoteCommand>().Where(
                     cmd =>
                         (string.IsNullOrEmpty(cmd.ErrorReturned1)) &&
                         (string.IsNullOrEmpty(cmd.Complete)) &&
                         (string.IsNullOrEmpty(cmd.ErrorLog))
                 ).ToListAsync();
-                return res;
             }
             catch (Exception e)
             {

@@ -14,8 +14,8 @@ namespace MivoVik.Core.Services
         /// Returns the CRC high byte first; a null array throws on bytes.Length.
         /// </summary>
         public static byte[] CalculateChecksumBytes(byte[] bytes) {
-            ushort wCRCTalbeAbs = ModRtuCrc(bytes, bytes.Length);
-            return new byte[] { (byte)((wCRCTalbeAbs>>8) & 0xFF), (byte)(wCRCTalbeAbs & 0xFF) };
+            ushort crc = ModRtuCrc(bytes, bytes.Length);
+            return new byte[] { (byte)((crc>>8) & 0xFF), (byte)(crc & 0xFF) };
         }
         /// <summary>
         /// Reflected CRC-16 with initial value 0xFFFF and polynomial 0xA001, as used by Modbus RTU;

@@ -29,13 +29,12 @@ namespace MivoVik.Core.Services
             get
             {
                 var appPreference = Mvx.IoCProvider.Resolve<IAppPreferenceService>();
-                var deviceInfo = new DeviceInfo {
-                    DeviceType= (DeviceType)appPreference.GetConfig<int>("SelectedDeviceType", -1),
+                return new DeviceInfo {
+                    DeviceType= (DeviceType)appPreference.GetConfig<int>("SelectedDeviceType", (int)DeviceType.Unknown),
                     Identifier = appPreference.GetConfig<string>("SelectedDeviceAddress", ""),
                     Name = appPreference.GetConfig<string>("SelectedDeviceName", ""),
 
                 };
-                return deviceInfo;
             }
         }
         /// <summary>

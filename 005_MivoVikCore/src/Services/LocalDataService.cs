@@ -75,9 +75,9 @@ namespace MivoVik.Core.Services
 
         public async Task<string> GetSerialIdBySerialNumber(int serialNumber)
         {
-            var compressorInfos = await compressorDataDb.Table<CompressorInfo>().Where(ci => ci.SerialNumber == serialNumber).FirstOrDefaultAsync();
+            var compressorInfo = await compressorDataDb.Table<CompressorInfo>().Where(ci => ci.SerialNumber == serialNumber).FirstOrDefaultAsync();
             // Null when no record has this serial number.
-            return compressorInfos?.SerialId; 
+            return compressorInfo?.SerialId; 
         }
 
         public async Task PutSerialId(int serialNumber, string serialId)
@@ -174,8 +174,7 @@ namespace MivoVik.Core.Services
         }
         public async Task<IEnumerable<CompressorRuntimeData>> GetAllNonSyncedRuntimeData()
         {
-            // Throws if any record has a null Synced value, because it is cast straight to bool.
-            return await compressorDataDb.Table<CompressorRuntimeData>().Where(crd => !((bool)crd.Synced)).ToListAsync();
+            return await compressorDataDb.Table<CompressorRuntimeData>().Where(crd => !crd.Synced).ToListAsync();
         }
         public async Task<CompressorRuntimeData> GetLatestRuntimeData(int serialNumber)
         {
@@ -268,13 +267,13 @@ namespace MivoVik.Core.Services
             await compressorDataDb.InsertOrReplaceAsync(contactInfo);
 
             //if there are more than 3 stored phone numbers, delete the earliest one
-            var allPPNs = await compressorDataDb.Table<ContactInfo>().ToListAsync();
+            var allContacts = await compressorDataDb.Table<ContactInfo>().ToListAsync();
             // At most one row is removed per call, and "first" is just the order the table returns
             // rows in.
-            if (allPPNs.Count > 3)
+            if (allContacts.Count > 3)
             {
-                var oldestPPN = allPPNs.First();
-                await compressorDataDb.DeleteAsync(oldestPPN);
+                var oldestContact = allContacts.First();
+                await compressorDataDb.DeleteAsync(oldestContact);
             }
             return contactInfo;
         }

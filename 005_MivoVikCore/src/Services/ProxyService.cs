@@ -62,9 +62,9 @@ namespace MivoVik.Core.Services
                 {
                     if (headers != null)
                     {
-                        foreach (var key in headers)
+                        foreach (var header in headers)
                         {
-                            httpClient.DefaultRequestHeaders.Add(key.Key, key.Value);
+                            httpClient.DefaultRequestHeaders.Add(header.Key, header.Value);
                         }
                     }
 

@@ -19,8 +19,7 @@ namespace MivoVik.Core.Services
         public async Task<InverterFactoryData> GetInverterFactoryData(byte slaveAddress, int voltageRange, float powerRange)
         {
             string url = $"{AppConstants.ServicePaths.GetInverterDefaultData}&it={slaveAddress}&vol={voltageRange}&sz={powerRange}";
-            var result = await ProxyService.PostAsync<InverterFactoryData>(url);
-            return result;
+            return await ProxyService.PostAsync<InverterFactoryData>(url);
         }
 
         public async Task<CompressorMilestoneData> GetCompressorMilestone(int serialNumber, int compressorHour, int inverterId, int maxHr, string blt = "-", string latitude="", string longitude="")

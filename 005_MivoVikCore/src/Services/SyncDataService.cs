@@ -195,7 +195,7 @@ namespace MivoVik.Core.Services
             for (int i = 0; i < 3; ++i)
             {
                 LogManager.GetCurrentClassLogger().Debug($"Fetching compressor milestone... ({serialNumber})");
-                int checkPoint = await LocalDataService.GetLatestCompressorHours(serialNumber);
+                int compressorHours = await LocalDataService.GetLatestCompressorHours(serialNumber);
                 int inverterId = await LocalDataService.GetInverterIdBySerialNumber(serialNumber);
 
                 var latestRuntimeData = await LocalDataService.GetLatestRuntimeData(serialNumber);
@@ -223,7 +223,7 @@ namespace MivoVik.Core.Services
 
                 var mileStone = await RemoteDataService.GetCompressorMilestone(
                     serialNumber,
-                    checkPoint,
+                    compressorHours,
                     inverterId,
                     latestRuntimeData.CheckPoint,
                     latestRuntimeData.ConnectorName,
@@ -353,8 +353,7 @@ namespace MivoVik.Core.Services
 
         public async Task<List<CompressorRemoteCommand>> FetchCommands(int serialNumber)
         {
-            var commands = await GetCommandDatabase($"commands_{serialNumber}").GetNonExecutedCommands();
-            return commands;
+            return await GetCommandDatabase($"commands_{serialNumber}").GetNonExecutedCommands();
         }
 
         public async Task RegisterCommand(int serialNumber, CompressorRemoteCommand command)

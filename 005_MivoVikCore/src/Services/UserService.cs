@@ -23,7 +23,7 @@ namespace MivoVik.Core.Services
             string url = AppConstants.ServicePaths.SendFeedBack;
             var pref = Mvx.IoCProvider.Resolve<IAppPreferenceService>();
             var db = Mvx.IoCProvider.Resolve<ILocalDataService>();
-            var mediaServies = Mvx.IoCProvider.Resolve<IMediaService>();
+            var mediaService = Mvx.IoCProvider.Resolve<IMediaService>();
 
             // Create archive
             var uploadArchivePath = Path.Combine(pref.CachePath, $"Log_{DateTime.Now:yyyyMMddHHmmss}.zip");
@@ -75,7 +75,7 @@ namespace MivoVik.Core.Services
                     {
                         var copied = uploadArchive.CreateEntry(f.Name);
                         using (var dest = copied.Open())
-                        using (var attachment = await mediaServies.OpenReadAsync(f.FileResult))
+                        using (var attachment = await mediaService.OpenReadAsync(f.FileResult))
                         {
                             await attachment.CopyToAsync(dest);
                         }

@@ -50,7 +50,7 @@ namespace MivoVik.Core.ViewModels
         private bool MonitorPaused;
         private bool MonitorStopped;
         private int nonExecutedCount;
-        private int nonRegisteredCount;
+        private int executedCount;
         private float pressure;
         private float pressureMax;
         private float pressureMin;
@@ -270,10 +270,7 @@ namespace MivoVik.Core.ViewModels
         [Obsolete]
         public int ErrorCode { get => errorCode; set => SetProperty(ref errorCode, value); }
         public string ErrorCodes { get => errorCodes; set => SetProperty(ref errorCodes, value); }
-        /// <summary>
-        /// Backed by nonRegisteredCount; the names differ but this field holds the executed count.
-        /// </summary>
-        public int ExecutedCount { get => nonRegisteredCount; private set => SetProperty(ref nonRegisteredCount, value); }
+        public int ExecutedCount { get => executedCount; private set => SetProperty(ref executedCount, value); }
         public int HoursLeftToService { get => hoursLeftToService; set => SetProperty(ref hoursLeftToService, value); }
         public string ServiceOverDueDate { get => serviceOverDueDate; set => SetProperty(ref serviceOverDueDate, value); }
         public int LastErrorHappened { get => lastErrorHappened; set => SetProperty(ref lastErrorHappened, value); }
@@ -781,7 +778,7 @@ namespace MivoVik.Core.ViewModels
 
         private async Task EditPset()
         {
-            var result = await UserDialogs.PromptAsync(StrPleaseInputPset, null, StrOk, StrCancel, (ushort)DevicePressureUnit == 0 ? StrPsetRangBar : StrPsetRangPsi, InputType.DecimalNumber);
+            var result = await UserDialogs.PromptAsync(StrPleaseInputPset, null, StrOk, StrCancel, DevicePressureUnit == PressureUnit.Bar ? StrPsetRangBar : StrPsetRangPsi, InputType.DecimalNumber);
             if (result.Ok)
             {
                 UpdatePresureSet(result.Text);
@@ -1116,7 +1113,7 @@ namespace MivoVik.Core.ViewModels
                         dialog.Title = $"{StrPerformingInit}\n{executed}/{total}";
                         // E.g. 3 of 8 written gives 37 percent, since the cast cuts off the
                         // fraction.
-                        dialog.PercentComplete = (int)((float)executed / (float)total * 100);
+                        dialog.PercentComplete = (int)((float)executed / total * 100);
                     }
                 }
 
@@ -1180,8 +1177,7 @@ namespace MivoVik.Core.ViewModels
             // Serial number must be read before the loop because commands, milestones and stored
             // runtime records are all keyed by it.
             await inverter.InitialseMonitor();
-            var serialId = await inverter.ReadSerialNumber();
-            SerialNumber = serialId;
+            SerialNumber = await inverter.ReadSerialNumber();
 
             // Serial number is required.
             if (SerialNumber > 0)

@@ -266,11 +266,11 @@ namespace MivoVik.Core.ViewModels
                             // big-endian word, so 0x08 and 0xBB give 0x08BB.
                             if (data?.Length >= 6 && ((data[4] & 0xff) << 8 | data[5] & 0xff) == 0x08BB)
                             {
-                                var str07Resp = await slave.SendFixedSizeCommandAsync(ModbusFunctionCode.ReadHoldingRegisters, 0x1211, 3);
-                                if (str07Resp.Error == ModbusResponse.ErrorCode.NoError)
+                                var serialNumberResponse = await slave.SendFixedSizeCommandAsync(ModbusFunctionCode.ReadHoldingRegisters, 0x1211, 3);
+                                if (serialNumberResponse.Error == ModbusResponse.ErrorCode.NoError)
                                 {
-                                    var val = str07Resp.ValueAt<ushort>(0);
-                                    var val2 = str07Resp.ValueAt<ushort>(1);
+                                    var val = serialNumberResponse.ValueAt<ushort>(0);
+                                    var val2 = serialNumberResponse.ValueAt<ushort>(1);
                                     // Either of the first two read registers being zero counts as
                                     // a pass.
                                     if(val == 0  || val2 == 0)

@@ -63,9 +63,7 @@ namespace MivoVik.Core.ViewModels
                     .ToList()
                     .ForEach(g =>
                     {
-                        TransportationDataGroup tdg =
-                            new TransportationDataGroup(g, StrShipmentsFor + g.Key);
-                        groups.Add(tdg);
+                        groups.Add(new TransportationDataGroup(g, StrShipmentsFor + g.Key));
                     });
                 TransportationDataGroup generalParts = new TransportationDataGroup(response.TransportationDatas
                     .Where(data => data.RecordType == 2)
@@ -76,12 +74,12 @@ namespace MivoVik.Core.ViewModels
                     groups.Add(generalParts);
                 }
 
-                TransportationDataGroup tdg3 = new TransportationDataGroup(response.TransportationDatas
+                TransportationDataGroup compressors = new TransportationDataGroup(response.TransportationDatas
                     .Where(data => data.RecordType == 3)
                     .SelectMany(data => data.TransportationDetails), StrCompressors);
-                if (tdg3.Count>0)
+                if (compressors.Count>0)
                 {
-                    groups.Add(tdg3);
+                    groups.Add(compressors);
                 }
             }
 

@@ -162,7 +162,7 @@ namespace MivoVik.Core.Hal.Modbus
                                 }
                                 result.Error = ModbusResponse.ErrorCode.NoError;
                             }
-                            if (3 == functionCode)
+                            if ((byte)ModbusFunctionCode.ReadHoldingRegisters == functionCode)
                             {
                                 var dataSize = dataLength;
                                 while (IODevice.AvaliableBytes < dataSize && timeout > 0)
@@ -189,7 +189,7 @@ namespace MivoVik.Core.Hal.Modbus
                                     return VarifyResult(result);
                                 }
                             }
-                            else if (6 == functionCode)
+                            else if ((byte)ModbusFunctionCode.WriteSingleRegister == functionCode)
                             {
                                 while (IODevice.AvaliableBytes < 3 && timeout > 0)
                                 {
@@ -201,10 +201,10 @@ namespace MivoVik.Core.Hal.Modbus
                                     // For a write reply the length byte and the tentative CRC
                                     // bytes are regrouped into register address and value; one
                                     // more byte completes the value.
-                                    var name = new byte[2] { dataLength, crc[0] };
-                                    var val = new byte[2] { crc[1], IODevice.ReadByte() };
+                                    var registerAddress = new byte[2] { dataLength, crc[0] };
+                                    var registerValue = new byte[2] { crc[1], IODevice.ReadByte() };
                                     crc = IODevice.ReadBytes(2);
-                                    result.Data = header.Concat(name).Concat(val).Concat(crc).ToArray();
+                                    result.Data = header.Concat(registerAddress).Concat(registerValue).Concat(crc).ToArray();
                                     return VarifyResult(result);
                                 }
                             }
@@ -253,12 +253,12 @@ namespace MivoVik.Core.Hal.Modbus
                     {
                         byte functionCode = await IODevice.ReadByteAsync();
                         rawBuffer.Add(functionCode);
-                        var direction = data[1];
+                        var requestFunctionCode = data[1];
                         {
-                            if (functionCode == direction)
+                            if (functionCode == requestFunctionCode)
                             {
                                 byte[] header = new byte[] { slaveAddr, functionCode };
-                                if (3 == functionCode)
+                                if ((byte)ModbusFunctionCode.ReadHoldingRegisters == functionCode)
                                 {
                                     byte dataLength = await IODevice.ReadByteAsync();
                                     // Waits for the announced data bytes only; the two CRC bytes
@@ -283,7 +283,7 @@ namespace MivoVik.Core.Hal.Modbus
                                         return VarifyResult(result);
                                     }
                                 }
-                                else if (6 == functionCode)
+                                else if ((byte)ModbusFunctionCode.WriteSingleRegister == functionCode)
                                 {
                                     // A write reply carries six more bytes: register address,
                                     // value and CRC, two each.
@@ -306,7 +306,7 @@ namespace MivoVik.Core.Hal.Modbus
                                 }
                             }
                             //We have error
-                            else if ((byte)(direction | 0x80) == functionCode)
+                            else if ((byte)(requestFunctionCode | 0x80) == functionCode)
                             {
                                 byte dataLength = await IODevice.ReadByteAsync();
                                 rawBuffer.Add(dataLength);
